@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to GameObj.
+/// </summary>
+public class Character : GameObj {
+
+}
