@@ -131,8 +131,6 @@ public partial class Enemy : GameObj
 	public static int ENEMYGHOSTWALL=3250;
 	public static int BOSSSCHLURGLE=3260;
 
-	int coinCount=0;
-	float xp=0;
 	/// <summary>
 	/// Runs every fixed step while dying. Only the first frame does the one-off work of sound,
 	/// achievements, coins, effect, corpse, removal and XP.

@@ -1,0 +1,307 @@
+// Stand-in for the engine parts the scripts only set and read: renderers, assets, animation, audio, settings, logging.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute {
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute {
+		public Type type;
+
+		public RequireComponent(Type type) {
+			this.type = type;
+		}
+	}
+
+	public class Material : Object {
+		public Color color = Color.white;
+
+		public Material() {
+		}
+
+		public Material(Material source) {
+			color = source.color;
+			objName = source.objName;
+		}
+	}
+
+	public class Sprite : Object {
+	}
+
+	public class AudioClip : Object {
+	}
+
+	public class TextAsset : Object {
+		public string text;
+
+		public TextAsset(string text) {
+			this.text = text;
+		}
+	}
+
+	public class Renderer : Component {
+		public bool enabled = true;
+		public int sortingOrder;
+		// Like Unity's default material, until the scene sets one.
+		static readonly Material defaultMaterial = new Material();
+		public Material[] sharedMaterials = new Material[] { defaultMaterial };
+		// Set once the renderer has its own copies of the shared materials.
+		[NonSerialized] bool ownMaterials;
+
+		public Material sharedMaterial {
+			get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
+			set {
+				if (sharedMaterials.Length == 0) sharedMaterials = new Material[1];
+				sharedMaterials[0] = value;
+			}
+		}
+
+		public Material[] materials {
+			get {
+				if (!ownMaterials) {
+					ownMaterials = true;
+					Material[] copies = new Material[sharedMaterials.Length];
+					for (int i = 0; i < copies.Length; i++) {
+						if (sharedMaterials[i] != null) copies[i] = new Material(sharedMaterials[i]);
+					}
+					sharedMaterials = copies;
+				}
+				return (Material[])sharedMaterials.Clone();
+			}
+			set { sharedMaterials = (Material[])value.Clone(); }
+		}
+
+		public Material material {
+			get {
+				Material[] m = materials;
+				return m.Length > 0 ? m[0] : null;
+			}
+			set { sharedMaterial = value; }
+		}
+
+		// A unit mesh under the object's transform.
+		public Bounds bounds {
+			get { return new Bounds(transform.position, Collider.Abs(transform.lossyScale)); }
+		}
+	}
+
+	public class MeshRenderer : Renderer {
+	}
+
+	public class SpriteRenderer : Renderer {
+		public Sprite sprite;
+		public Color color = Color.white;
+	}
+
+	public class TextMesh : Component {
+		public string text = string.Empty;
+		public Color color = Color.white;
+	}
+
+	public class AnimationClip : Object {
+		public float length = 1;
+	}
+
+	[Serializable]
+	public class AnimationState {
+		public string name;
+		public float length = 1;
+		public float speed = 1;
+		public float time;
+
+		public float normalizedSpeed {
+			get { return length > 0 ? speed / length : 0; }
+			set { speed = value * length; }
+		}
+
+		public float normalizedTime {
+			get { return length > 0 ? time / length : 0; }
+			set { time = value * length; }
+		}
+	}
+
+	// Keeps the named states and which one plays; nothing is animated.
+	public class Animation : Behaviour {
+		List<AnimationState> states = new List<AnimationState>();
+		string playing;
+
+		public AnimationState this[string name] {
+			get {
+				foreach (AnimationState s in states) {
+					if (s.name == name) return s;
+				}
+				return null;
+			}
+		}
+
+		public void AddClip(AnimationClip clip, string newName) {
+			AnimationState s = new AnimationState();
+			s.name = newName;
+			s.length = clip.length;
+			states.Add(s);
+		}
+
+		public bool isPlaying {
+			get { return playing != null; }
+		}
+
+		public bool Play(string name) {
+			AnimationState s = this[name];
+			if (s == null) return false;
+			s.time = 0;
+			playing = name;
+			return true;
+		}
+
+		public void Stop() {
+			playing = null;
+		}
+	}
+
+	public class Animator : Behaviour {
+		string stateName;
+
+		public void Play(string stateName, int layer, float normalizedTime) {
+			this.stateName = stateName;
+		}
+	}
+
+	public class ParticleSystem : Component {
+		public bool isPlaying = true;
+
+		public void Play(bool withChildren) {
+			isPlaying = true;
+		}
+
+		public void Stop(bool withChildren) {
+			isPlaying = false;
+		}
+
+		public void Clear(bool withChildren) {
+		}
+	}
+
+	public class AudioSource : Behaviour {
+		public AudioClip clip;
+		public float volume = 1;
+		public bool loop;
+		public bool isPlaying;
+
+		public void Play() {
+			isPlaying = true;
+		}
+
+		public void Stop() {
+			isPlaying = false;
+		}
+
+		public void PlayOneShot(AudioClip clip) {
+			PlayOneShot(clip, 1);
+		}
+
+		public void PlayOneShot(AudioClip clip, float volumeScale) {
+		}
+	}
+
+	public static class Screen {
+		public static int width { get; set; } = 1280;
+		public static int height { get; set; } = 720;
+	}
+
+	public static class QualitySettings {
+		static int level = 2;
+
+		public static void SetQualityLevel(int index) {
+			level = index;
+		}
+
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) {
+			level = index;
+		}
+
+		public static int GetQualityLevel() {
+			return level;
+		}
+	}
+
+	public enum RuntimePlatform {
+		OSXEditor = 0,
+		OSXPlayer = 1,
+		WindowsPlayer = 2,
+		WindowsEditor = 7,
+		IPhonePlayer = 8,
+		Android = 11,
+		LinuxPlayer = 13,
+		LinuxEditor = 16,
+		WebGLPlayer = 17
+	}
+
+	public static class Application {
+		public static int targetFrameRate = -1;
+		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+		public static bool isEditor = false;
+		public static string version = "1.0";
+
+		public static string persistentDataPath {
+			get { return Environment.CurrentDirectory; }
+		}
+
+		public static void OpenURL(string url) {
+			Console.WriteLine("OpenURL " + url);
+		}
+
+		public static void ExternalEval(string script) {
+			Console.WriteLine("ExternalEval " + script);
+		}
+	}
+
+	public static class Debug {
+		public static void Log(object message) {
+			Console.WriteLine(message == null ? "Null" : message.ToString());
+		}
+
+		public static void LogWarning(object message) {
+			Console.Error.WriteLine(message == null ? "Null" : message.ToString());
+		}
+
+		public static void LogError(object message) {
+			Console.Error.WriteLine(message == null ? "Null" : message.ToString());
+		}
+	}
+
+	// Axes and buttons as the host sets them.
+	public static class Input {
+		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		static readonly Dictionary<string, bool> buttons = new Dictionary<string, bool>();
+
+		public static void SetAxis(string name, float value) {
+			axes[name] = value;
+		}
+
+		public static void SetButton(string name, bool down) {
+			buttons[name] = down;
+		}
+
+		internal static void Clear() {
+			axes.Clear();
+			buttons.Clear();
+		}
+
+		public static float GetAxisRaw(string name) {
+			float v;
+			return axes.TryGetValue(name, out v) ? v : 0;
+		}
+
+		public static float GetAxis(string name) {
+			return GetAxisRaw(name);
+		}
+
+		public static bool GetButton(string name) {
+			bool b;
+			return buttons.TryGetValue(name, out b) && b;
+		}
+	}
+}
