@@ -55,7 +55,7 @@ public static class Stages {
 		Breakable br = crate.AddComponent<Breakable>();
 		br.rigidbody = AddBody(crate);
 		crate.AddComponent<BoxCollider>();
-		crate.AddComponent<CrateDrop>().drop = crateDrop;
+		br.objSpawn = new GameObject[] { crateDrop };
 
 		GameObject mine = Placeholder.Child(stage, "enemymine2");
 		mine.transform.localPosition = new Vector3(120, -5, 0);
@@ -153,18 +153,3 @@ public static class Stages {
 	}
 }
 
-// Breakable.Start gives a crate a new empty objSpawn, so the drop the editor would have set is put
-// back here once it has run; a crate that has broken is removed, as its break would end it.
-public class CrateDrop : MonoBehaviour {
-	public GameObject drop;
-
-	void FixedUpdate () {
-		Breakable crate = GetComponent<Breakable>();
-		if (crate.objSpawn.Length == 1 && crate.objSpawn[0] == null) {
-			crate.objSpawn[0] = drop;
-		}
-		if (crate.state == GameObj.S_DIE) {
-			MapManager.removeObject(crate);
-		}
-	}
-}

@@ -21,9 +21,6 @@ public class Breakable : GameObj {
 		if(name=="crate"){
 			state=S_CRATE;
 			dieState=S_CRATEDIE;
-			// Holds one item prefab dropped when the crate breaks; it is expected to be assigned
-			// before the crate breaks.
-			objSpawn=new GameObject[1];
 		}
 		
 		if(objectID==string.Empty){
@@ -42,6 +39,7 @@ public class Breakable : GameObj {
 		GameObject obj=(GameObject)Instantiate(objSpawn[0], transform.position, objSpawn[0].transform.rotation);
 		obj.transform.parent=transform.parent;
 		setState(S_DIE);
+		MapManager.removeObject(this);
 	}
 
 	void FixedUpdate () {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Reflection;
 
 public class Common : MonoBehaviour {
 	public static int mapRndID;
@@ -119,9 +118,6 @@ public class Common : MonoBehaviour {
 		PlaySound(soundName);
 	}
 
-	// The master's GameUI.state, as its last game status told it.
-	public static int masterState = -1;
-
 	// In multiplayer, an RPC through the PhotonView beside Common; nothing in single player.
 	void send (string method, PhotonTargets target, params object[] args) {
 		if (!GameUI.isMulti || !PhotonNetwork.inRoom) {
@@ -167,7 +163,7 @@ public class Common : MonoBehaviour {
 	}
 
 	public void sendGameStatus () {
-		send("rpcGameStatus", PhotonTargets.Others, GameUI.mapID, Common.mapRndID, GameUI.checkPointID, GameUI.state);
+		send("rpcGameStatus", PhotonTargets.Others, GameUI.mapID, Common.mapRndID, GameUI.checkPointID);
 	}
 
 	[PunRPC]
@@ -240,17 +236,15 @@ public class Common : MonoBehaviour {
 	void rpcRespawn (string objectID) {
 		GameObj token = getObj("respawn" + objectID);
 		if (token) {
-			// doRespawn is the token's private method, reached by name as Unity's SendMessage would.
-			typeof(Pickup).GetMethod("doRespawn", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(token, null);
+			token.gameObject.SendMessage("doRespawn");
 			MapManager.removeObject(token);
 		}
 	}
 
 	[PunRPC]
-	void rpcGameStatus (int mapID, int rndID, int checkPointID, int state) {
+	void rpcGameStatus (int mapID, int rndID, int checkPointID) {
 		GameUI.mapID = mapID;
 		Common.mapRndID = rndID;
 		GameUI.checkPointID = checkPointID;
-		masterState = state;
 	}
 }

@@ -8,6 +8,10 @@ namespace UnityEngine {
 		internal Transform tr;
 		internal bool activeSelfValue = true;
 
+		public void SendMessage(string methodName) {
+			Engine.SendToObject(this, methodName, null);
+		}
+
 		public int layer;
 
 		public GameObject() : this("New Game Object") {
