@@ -18,6 +18,9 @@ public static class Scene {
 		MapManager map = obj.AddComponent<MapManager>();
 		obj.AddComponent<PhotonMenu>();
 		GameUI ui = obj.AddComponent<GameUI>();
+		foreach (string sprite in new string[] { "btnyellowsquare", "btnbeige", "btnorangesquare", "btnredsquare", "flags/ts2badge_2x" }) {
+			Resources.Register(sprite, new Sprite() { name = sprite });
+		}
 		Prefabs.Build(map);
 		Stages.Build();
 		Screens.Build(ui);

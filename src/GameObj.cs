@@ -288,7 +288,7 @@ public class GameObj : MonoBehaviour {
 			if (Player.GetMyPlayer() == this){
                 // A rating is submitted on deaths 1, 6, 11 and so on, checked before the counter
                 // is increased.
-                if ((GameUI.deathCount % 5) == 1){
+                if ((GameUI.deathCount % 5) == 0){
 					GameUI.GetInstance().submitRating();
 				}
 

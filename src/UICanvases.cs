@@ -895,6 +895,7 @@ public class UICanvases : MonoBehaviour
     public void btnCharBuy()
     {
         Common.PlayForcedSound("click");
+        tempPetID = -1;
         if (GameUI.myCoin >= GameUI.getCharPrice(GameUI.selectedCharID))
         {
             GameObject popupUnlock = transform.Find("tsuicharselect/popupUnlock").gameObject;

@@ -11,6 +11,8 @@ public abstract class GameTest : IDisposable {
 
 	protected GameTest () {
 		PlayerPrefs.filePath = prefsFile;
+		// A new process starts these at zero, and Common's frame count restarts with each scene.
+		GameUI.releaseChargeFrame[0] = Mine.removeMineFrame = GameUI.deathCount = GameUI.myRank = 0;
 		Engine.Reset();
 		PhotonCloud.Reset();
 		Scene.Build();
