@@ -13,7 +13,7 @@ public class EnemyTests : GameTest {
 
 	static Enemy waitForRailPlane () {
 		Enemy plane = null;
-		Assert.True(RunUntil(() => (plane = railPlane()) != null, 400));
+		Assert.True(runUntil(() => (plane = railPlane()) != null, 400));
 		return plane;
 	}
 
@@ -33,11 +33,11 @@ public class EnemyTests : GameTest {
 	}
 
 	[Fact]
-	public void EnemySleepsUntilTheCameraComesNear () {
-		StartStage(1, 1);
+	public void enemySleepsUntilTheCameraComesNear () {
+		startStage(1, 1);
 		Enemy plane = waitForRailPlane();
 		Vector3 start = plane.transform.position;
-		Assert.True(RunUntil(() => {
+		Assert.True(runUntil(() => {
 			if (isAwake(plane)) {
 				return true;
 			}
@@ -47,25 +47,25 @@ public class EnemyTests : GameTest {
 		}, 300));
 		Assert.InRange(Common.getDist3(MapManager.targetCamPos, start), plane.wakeRange - 0.5f, plane.wakeRange);
 		Assert.Equal(plane.maxHP, GameUI.damageTotal);
-		Frames(5);
+		frames(5);
 		Assert.NotEqual(start, plane.transform.position);
 	}
 
 	[Fact]
-	public void EnemyFliesItsRailTurnsAndShootsTheCraft () {
-		StartStage(1, 1);
+	public void enemyFliesItsRailTurnsAndShootsTheCraft () {
+		startStage(1, 1);
 		// The craft flies high, so the plane must turn up to face it.
-		Run("stick 0 1");
+		run("stick 0 1");
 		Enemy plane = waitForRailPlane();
 		Transform rail = plane.transform.parent;
-		Assert.True(RunUntil(() => isAwake(plane), 300));
+		Assert.True(runUntil(() => isAwake(plane), 300));
 		Vector3 camAtWake = MapManager.targetCamPos;
 		bool shot = false;
 		Func<bool> shooting = () => shot |= Weapon.weaponList.Cast<Weapon>().Any(w => w.objParent == plane && w.teamID == 2);
 		// The points move with the scroll, so the path is followed on the screen.
 		foreach (string point in new[] { "p0", "p1", "p2" }) {
 			Vector3 target = rail.Find(point).position;
-			Assert.True(RunUntil(() => {
+			Assert.True(runUntil(() => {
 				shooting();
 				return Vector3.Distance(plane.transform.position - (MapManager.targetCamPos - camAtWake), target) < 0.3f;
 			}, 300), point);
@@ -74,34 +74,34 @@ public class EnemyTests : GameTest {
 		Assert.InRange(aimError(plane), 0, 10);
 
 		Player craft = Player.GetMyPlayer();
-		Assert.True(RunUntil(() => shooting() && craft.hp < 100, 300));
+		Assert.True(runUntil(() => shooting() && craft.hp < 100, 300));
 		Assert.Equal(100 - craft.hp, GameUI.damageTaken);
 	}
 
 	[Fact]
-	public void ShotEnemyDropsCoinsAndGivesXP () {
-		StartStage(1, 1);
+	public void shotEnemyDropsCoinsAndGivesXP () {
+		startStage(1, 1);
 		Enemy plane = waitForRailPlane();
 		int charID = GameUI.myCharID;
 		float xp = GameUI.charXP[charID];
 		int level = GameUI.charLevel[charID];
 		HashSet<Pickup> placed = new HashSet<Pickup>(UnityEngine.Object.FindObjectsOfType<Pickup>());
 		Vector3 at = Vector3.zero;
-		Assert.True(RunUntil(() => {
+		Assert.True(runUntil(() => {
 			if (plane && plane.hp > 0) {
 				at = plane.transform.position;
 			}
 			return !plane || plane.hp <= 0;
 		}, 600));
 		Assert.True(GameUI.damageDone > 0 && GameUI.killCount > 0);
-		Frames(2);
+		frames(2);
 		Pickup coin = UnityEngine.Object.FindObjectsOfType<Pickup>().FirstOrDefault(p => !placed.Contains(p) && p.name.StartsWith("itemcoin"));
 		Assert.NotNull(coin);
 		Assert.InRange(Vector3.Distance(coin.transform.position, at), 0, 6);
 		Assert.True(GameUI.charXP[charID] > xp || GameUI.charLevel[charID] > level);
 		// Picking it up pays its 10 in the same frame.
 		int before = GameUI.myCoin;
-		Assert.True(RunUntil(() => {
+		Assert.True(runUntil(() => {
 			if (!coin.gameObject.activeInHierarchy) {
 				return true;
 			}
@@ -112,13 +112,13 @@ public class EnemyTests : GameTest {
 	}
 
 	[Fact]
-	public void BossHoldsTheStageUntilItDies () {
-		StartStage(1, 1);
-		Assert.True(RunUntil(() => GameUI.bossList.Count > 0, 2000));
+	public void bossHoldsTheStageUntilItDies () {
+		startStage(1, 1);
+		Assert.True(runUntil(() => GameUI.bossList.Count > 0, 2000));
 		Enemy boss = (Enemy)GameUI.bossList[0];
 		Assert.InRange(Common.getDist3(MapManager.targetCamPos, boss.transform.position), boss.wakeRange - 0.5f, boss.wakeRange);
 		int stoppedFrames = 0;
-		Assert.True(RunUntil(() => {
+		Assert.True(runUntil(() => {
 			if (boss.hp <= 0) {
 				return true;
 			}
@@ -130,21 +130,21 @@ public class EnemyTests : GameTest {
 		}, 1000));
 		// Longer than the 60 frames a clear waits for.
 		Assert.True(stoppedFrames > 60, "camera stopped for " + stoppedFrames);
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_STAGECLEAR, 120));
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGECLEAR, 120));
 	}
 
 	[Fact]
-	public void EnemyShootsOnlyWithinAttackRangeAndLeavesPastSleepRange () {
-		StartStage(1, 1);
+	public void enemyShootsOnlyWithinAttackRangeAndLeavesPastSleepRange () {
+		startStage(1, 1);
 		// Up at the top the craft's shots pass over the plane, which flies under it and off
 		// behind.
-		Run("stick 0 1");
+		run("stick 0 1");
 		Enemy plane = waitForRailPlane();
 		Rail rail = plane.transform.parent.GetComponent<Rail>();
 		HashSet<Weapon> seen = new HashSet<Weapon>();
 		float lastDist = 0, lastRange = 0;
 		int farFrames = 0;
-		Assert.True(RunUntil(() => {
+		Assert.True(runUntil(() => {
 			if (!plane) {
 				return true;
 			}

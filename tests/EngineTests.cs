@@ -5,23 +5,23 @@ using Xunit;
 public class EngineTests : GameTest {
 	[Fact]
 	public void shotFliesHitsEnemyAndIsPooledThenReused () {
-		StartStage(1, 1);
+		startStage(1, 1);
 		Player player = Player.GetMyPlayer();
 		Enemy enemy = GameObject.Find("enemyplane2").GetComponent<Enemy>();
 		Vector3 start = MapManager.targetCamPos + Vector3.left * 5;
 		enemy.transform.position = start + Vector3.right * 8;
 		float hp = enemy.hp;
 		GameObj shot = MapManager.spawnWeapon(player, start, 0);
-		Frames(1);
+		frames(1);
 		Vector3 before = shot.transform.position;
-		Frames(1);
+		frames(1);
 		Vector3 moved = shot.transform.position - before;
 		Assert.Equal(1.5f + MapManager.scrollVel.x, moved.x, 3);
 		Assert.Equal(0, moved.y, 3);
 
-		Assert.True(RunUntil(() => enemy.hp < hp, 10));
+		Assert.True(runUntil(() => enemy.hp < hp, 10));
 		Assert.Equal(hp - shot.baseDamage, enemy.hp, 3);
-		Assert.True(RunUntil(() => shot.transform.parent == MapManager.recyclePool.transform, 3));
+		Assert.True(runUntil(() => shot.transform.parent == MapManager.recyclePool.transform, 3));
 		Assert.False(shot.gameObject.activeInHierarchy);
 		GameObj again = MapManager.spawnWeapon(player, start, 0);
 		Assert.Same(shot, again);
@@ -30,17 +30,17 @@ public class EngineTests : GameTest {
 
 	[Fact]
 	public void mineSnapsToGridAndIsPrunedBehindCamera () {
-		StartStage(1, 1);
+		startStage(1, 1);
 		GameObject stageMine = GameObject.Find("enemymine2");
 		Mine mine = Object.Instantiate(stageMine, new Vector3(12.5f, 7.4f, 0), Quaternion.identity).GetComponent<Mine>();
-		Frames(1);
+		frames(1);
 		Assert.Equal(new Vector3(10, 5, 0), mine.transform.position);
 		Assert.Same(mine, Mine.getMine(new Vector3(11, 6, 0)));
 
-		Assert.True(RunUntil(() => MapManager.targetCamPos.x - MapManager.camRangeX > 10, 600));
+		Assert.True(runUntil(() => MapManager.targetCamPos.x - MapManager.camRangeX > 10, 600));
 		Assert.True(mine);
 		Object.Instantiate(stageMine, MapManager.targetCamPos + Vector3.up * 10, Quaternion.identity);
-		Frames(1);
+		frames(1);
 		Assert.False(mine);
 		Assert.Null(Mine.getMine(new Vector3(10, 5, 0)));
 	}
@@ -78,7 +78,7 @@ public class EngineTests : GameTest {
 		Assert.Equal(1, log.plays);
 		Common.PlayForcedSound("hit1");
 		Assert.Equal(2, log.plays);
-		Frames(1);
+		frames(1);
 		Common.PlaySound("hit1");
 		Assert.Equal(3, log.plays);
 		GameUI.hasSound = false;
@@ -90,30 +90,30 @@ public class EngineTests : GameTest {
 
 	[Fact]
 	public void pooledShotPausedStageAndQuitRoomStopUpdating () {
-		StartStage(1, 1);
+		startStage(1, 1);
 		GameObj shot = MapManager.spawnWeapon(Player.GetMyPlayer(), MapManager.targetCamPos, 0);
-		Frames(2);
+		frames(2);
 		MapManager.removeObject(shot);
 		Vector3 parked = shot.transform.position;
-		Frames(3);
+		frames(3);
 		Assert.Equal(parked, shot.transform.position);
 
-		Run("press btnPause");
+		run("press btnPause");
 		int frame = Common.FrameCount();
 		Vector3 cam = MapManager.targetCamPos;
-		Frames(10);
+		frames(10);
 		Assert.Equal(frame, Common.FrameCount());
 		Assert.Equal(cam, MapManager.targetCamPos);
-		Run("press btnResume");
+		run("press btnResume");
 		Assert.True(Common.FrameCount() > frame);
 
-		Run("press btnPause");
-		Run("press btnQuit");
+		run("press btnPause");
+		run("press btnQuit");
 		Assert.Equal(GameUI.ST_STAGESELECT, GameUI.state);
 		Assert.False(MapManager.rootRoom);
 		Assert.False(shot);
 		cam = MapManager.targetCamPos;
-		Frames(3);
+		frames(3);
 		Assert.Equal(cam, MapManager.targetCamPos);
 	}
 }

@@ -26,18 +26,18 @@ public abstract class GameTest : IDisposable {
 	}
 
 	// A typed host command, as a person gives it.
-	protected static string Run (string command) {
+	protected static string run (string command) {
 		return Program.Run(command);
 	}
 
-	protected static void Frames (int count) {
+	protected static void frames (int count) {
 		for (int i = 0; i < count; i++) {
 			Engine.Step();
 		}
 	}
 
 	// Runs frames until the condition holds; false if it never did.
-	protected static bool RunUntil (Func<bool> condition, int maxFrames) {
+	protected static bool runUntil (Func<bool> condition, int maxFrames) {
 		for (int i = 0; i < maxFrames; i++) {
 			if (condition()) {
 				return true;
@@ -48,12 +48,12 @@ public abstract class GameTest : IDisposable {
 	}
 
 	// Title → stage select → character select → launch, then frames until the stage plays.
-	protected static void StartStage (int quest, int stage) {
-		Run("press btnStart");
-		Run("press BtnQuest" + quest);
-		Run("press btnStage" + stage);
-		Run("press btnSelectStage");
-		Run("press btnLaunch");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_GAME && Player.GetMyPlayer(), 300));
+	protected static void startStage (int quest, int stage) {
+		run("press btnStart");
+		run("press BtnQuest" + quest);
+		run("press btnStage" + stage);
+		run("press btnSelectStage");
+		run("press btnLaunch");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_GAME && Player.GetMyPlayer(), 300));
 	}
 }

@@ -17,33 +17,33 @@ public class MenuTests : GameTest {
 	[Fact]
 	public void titleOpens () {
 		Assert.Equal(GameUI.ST_TITLE, GameUI.state);
-		string buttons = Run("buttons");
+		string buttons = run("buttons");
 		foreach (string b in new string[] { "btnStart", "btnMulti", "btnOptions", "btnNormal", "btnHard", "btnGamer" }) {
 			Assert.Contains(b, buttons);
 		}
-		Assert.StartsWith("state title ", Run("state"));
+		Assert.StartsWith("state title ", run("state"));
 	}
 
 	[Fact]
 	public void questAndStagePickedAndLockedStageRefused () {
-		Run("press btnStart");
+		run("press btnStart");
 		Assert.Equal(GameUI.ST_STAGESELECT, GameUI.state);
-		Run("press BtnQuest2");
+		run("press BtnQuest2");
 		Assert.Equal(2, GameUI.questID);
 		Assert.Equal(5, GameUI.mapID);
-		Run("press btnStage6");
+		run("press btnStage6");
 		Assert.Equal(6, GameUI.mapID);
 
-		Run("press btnSelectStage");
+		run("press btnSelectStage");
 		Assert.Equal(GameUI.ST_STAGESELECT, GameUI.state);
 		Assert.True(popupShown("popupStageLocked"));
 		Assert.Equal(GameUI.unlockedStage[0], GameUI.mapID);
 
-		Run("press btnOK");
+		run("press btnOK");
 		Assert.False(popupShown("popupStageLocked"));
-		Run("press BtnQuest1");
-		Run("press btnStage1");
-		Run("press btnSelectStage");
+		run("press BtnQuest1");
+		run("press btnStage1");
+		run("press btnSelectStage");
 		Assert.Equal(GameUI.ST_CHARSELECT, GameUI.state);
 		Assert.Equal(1, GameUI.mapID);
 	}
@@ -53,27 +53,27 @@ public class MenuTests : GameTest {
 		openCharSelect();
 		Assert.Equal(500, GameUI.myCoin);
 
-		Run("press btnPet1");
+		run("press btnPet1");
 		Assert.True(popupShown("popupUnlock"));
-		Run("press btnYes");
+		run("press btnYes");
 		Assert.Equal(250, GameUI.myCoin);
 		Assert.True(GameUI.unlockedPet[1]);
 		Assert.Equal(1, GameUI.myPetID[0]);
 		Transform slot = GameUI.objUI.transform.Find("tscharselect/uipets/petparent0/petdummy");
 		Assert.NotNull(slot.Find("sprite"));
 
-		Run("press btnChar1");
-		Run("press btnCharBuy");
+		run("press btnChar1");
+		run("press btnCharBuy");
 		Assert.True(popupShown("popupNoMoney"));
 		Assert.Equal(250, GameUI.myCoin);
 		Assert.False(GameUI.unlockedChar[1]);
 		Assert.Equal(0, GameUI.myCharID);
-		Run("press btnNo");
+		run("press btnNo");
 
 		GameUI.myCoin = 1250;
-		Run("press btnCharBuy");
+		run("press btnCharBuy");
 		Assert.True(popupShown("popupUnlock"));
-		Run("press btnYes");
+		run("press btnYes");
 		Assert.Equal(250, GameUI.myCoin);
 		Assert.True(GameUI.unlockedChar[1]);
 		Assert.Equal(1, GameUI.myCharID);
@@ -84,11 +84,11 @@ public class MenuTests : GameTest {
 	public void refusedPetIsNotBoughtByTheNextCharacterPurchase () {
 		openCharSelect();
 		GameUI.myCoin = 1000;
-		Run("press btnPet1");
-		Run("press btnNo");
-		Run("press btnChar1");
-		Run("press btnCharBuy");
-		Run("press btnYes");
+		run("press btnPet1");
+		run("press btnNo");
+		run("press btnChar1");
+		run("press btnCharBuy");
+		run("press btnYes");
 		Assert.False(GameUI.unlockedPet[1]);
 		Assert.True(GameUI.unlockedChar[1]);
 		Assert.Equal(0, GameUI.myCoin);
@@ -97,9 +97,9 @@ public class MenuTests : GameTest {
 	[Fact]
 	public void statUpgraded () {
 		openCharSelect();
-		Run("press btnBuy0");
+		run("press btnBuy0");
 		Assert.True(popupShown("popupUpgradeHealth"));
-		Run("press btnYes");
+		run("press btnYes");
 		Assert.Equal(2, GameUI.stat[0, 0]);
 		Assert.Equal(400, GameUI.myCoin);
 		Assert.Equal("400", GameUI.objUI.transform.Find("txtCoin").GetComponent<UnityEngine.UI.Text>().text);
@@ -107,30 +107,30 @@ public class MenuTests : GameTest {
 
 	[Fact]
 	public void pauseStopsAndResumeRestarts () {
-		StartStage(1, 1);
-		Run("press btnPause");
+		startStage(1, 1);
+		run("press btnPause");
 		Assert.True(GameUI.isPaused);
 		Assert.Equal(0f, Time.timeScale);
 		int frame = Common.FrameCount();
-		Frames(30);
+		frames(30);
 		Assert.Equal(frame, Common.FrameCount());
 
-		Run("press btnResume");
+		run("press btnResume");
 		Assert.False(GameUI.isPaused);
 		Assert.Equal(1f, Time.timeScale);
-		Frames(30);
+		frames(30);
 		Assert.True(Common.FrameCount() >= frame + 30);
 		Assert.Equal(GameUI.ST_GAME, GameUI.state);
 	}
 
 	[Fact]
 	public void optionsSurviveARestart () {
-		Run("press btnOptions");
+		run("press btnOptions");
 		Assert.Equal(GameUI.ST_OPTIONS, GameUI.state);
 		foreach (string b in new string[] { "btnSensitivity3", "btnLeft", "btnQuality0", "btnSFXoff", "btnMusicOff" }) {
-			Assert.StartsWith("pressed", Run("press " + b));
+			Assert.StartsWith("pressed", run("press " + b));
 		}
-		Run("press btnBackOptions");
+		run("press btnBackOptions");
 		Assert.Equal(GameUI.ST_TITLE, GameUI.state);
 
 		// A new process starts with the fields' own values.
@@ -138,7 +138,7 @@ public class MenuTests : GameTest {
 		GameUI.qualityLevel = 1;
 		GameUI.hasSound = GameUI.hasMusic = true;
 		restart();
-		Run("press btnOptions");
+		run("press btnOptions");
 		Assert.Equal(GameUI.ST_OPTIONS, GameUI.state);
 		Assert.Equal(2f, GameUI.sensitivity);
 		Assert.Equal(-1f, GameUI.controlDirX);
@@ -149,23 +149,23 @@ public class MenuTests : GameTest {
 
 	[Fact]
 	public void endingStopsAtTheLineOfItsDifficulty () {
-		Run("press btnStart");
-		Run("press BtnQuest1");
-		Run("press btnEnd");
+		run("press btnStart");
+		run("press BtnQuest1");
+		run("press btnEnd");
 		Assert.Equal(GameUI.ST_STAGESELECT, GameUI.state);
 		Assert.True(popupShown("popupEndingLocked"));
-		Run("press btnOK");
+		run("press btnOK");
 
 		GameUI.unlockedStage[0] = GameUI.getMaxStageID(1) + 1;
-		Run("press btnEnd");
+		run("press btnEnd");
 		Assert.Equal(GameUI.ST_END, GameUI.state);
-		Assert.True(RunUntil(() => EndingCamera.strDialog[2].Contains("HARD MODE"), 1600));
+		Assert.True(runUntil(() => EndingCamera.strDialog[2].Contains("HARD MODE"), 1600));
 		Assert.True(GameUI.stateFrame > 1440);
-		Frames(400);
+		frames(400);
 		Assert.StartsWith("ANGELICA: NOOO", EndingCamera.strDialog[0]);
 		Assert.StartsWith("You unlocked HARD MODE", EndingCamera.strDialog[2]);
 
-		Assert.StartsWith("pressed", Run("press btnFinish"));
+		Assert.StartsWith("pressed", run("press btnFinish"));
 		Assert.Equal(0.5f, GameUI.difficulty);
 		Assert.Equal(1, GameUI.saveRecordID);
 		Assert.Equal(GameUI.ST_STAGESELECT, GameUI.state);
@@ -185,7 +185,7 @@ public class MenuTests : GameTest {
 		Assert.Equal(3, GameUI.charLevel[0]);
 		Assert.Equal(50f, GameUI.charXP[0]);
 		Assert.Equal(2, Object.FindObjectsOfType<LevelUp>().Length);
-		Frames(125);
+		frames(125);
 		Assert.Empty(Object.FindObjectsOfType<LevelUp>());
 	}
 
@@ -225,11 +225,11 @@ public class MenuTests : GameTest {
 
 	[Fact]
 	public void difficultySetsTheEnemyRatios () {
-		Run("press btnNormal");
+		run("press btnNormal");
 		Assert.Equal(new float[] { 1f, 1f, 1f, 4, 0 }, ratios());
-		Run("press btnHard");
+		run("press btnHard");
 		Assert.Equal(new float[] { 2f, 1.5f, 1.25f, 3, 1 }, ratios());
-		Run("press btnGamer");
+		run("press btnGamer");
 		Assert.Equal(new float[] { 3f, 2f, 1.5f, 2, 2 }, ratios());
 		Assert.Equal("GAMER", GameUI.objUI.transform.Find("txtDifficulty").GetComponent<UnityEngine.UI.Text>().text);
 	}
@@ -239,10 +239,10 @@ public class MenuTests : GameTest {
 	}
 
 	static void openCharSelect () {
-		Run("press btnStart");
-		Run("press BtnQuest1");
-		Run("press btnStage1");
-		Run("press btnSelectStage");
+		run("press btnStart");
+		run("press BtnQuest1");
+		run("press btnStage1");
+		run("press btnSelectStage");
 		Assert.Equal(GameUI.ST_CHARSELECT, GameUI.state);
 	}
 }

@@ -23,40 +23,40 @@ public class MultiplayerTests : GameTest {
 	}
 
 	static void enterLobby () {
-		Run("press btnMulti");
+		run("press btnMulti");
 		Assert.Equal(GameUI.ST_CHARSELECT, GameUI.state);
-		Run("press btnLaunch");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_LOBBY && status() == "JoinedLobby", 200));
+		run("press btnLaunch");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_LOBBY && status() == "JoinedLobby", 200));
 	}
 
 	// In a room of our own with one more player (p2), then the master's stage 1 until it plays.
 	static void startGameWithAnn () {
 		enterLobby();
-		Run("press btnPhotonNewGame");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 10));
-		Assert.Equal("ann joined as p2", Run("other join ann"));
-		Run("press btnStage1");
-		Run("press btnSelectStage");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_GAME, 100));
+		run("press btnPhotonNewGame");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 10));
+		Assert.Equal("ann joined as p2", run("other join ann"));
+		run("press btnStage1");
+		run("press btnSelectStage");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_GAME, 100));
 	}
 
 	[Fact]
 	public void enteringTheLobbyConnectsAndShowsTheStatus () {
-		Run("press btnMulti");
-		Run("press btnLaunch");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_LOBBY, 100));
+		run("press btnMulti");
+		run("press btnLaunch");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_LOBBY, 100));
 		Assert.True(GameUI.isMulti);
-		Assert.True(RunUntil(() => status() == "JoinedLobby", 10));
+		Assert.True(runUntil(() => status() == "JoinedLobby", 10));
 		Assert.True(PhotonNetwork.connected);
-		Assert.StartsWith("state lobby ", Run("state"));
+		Assert.StartsWith("state lobby ", run("state"));
 	}
 
 	[Fact]
 	public void ukSwitchesTheRegionAndReconnects () {
 		enterLobby();
-		Run("press btnUK");
+		run("press btnUK");
 		Assert.Equal(GameUI.ST_LEAVEGAMEMULTI, GameUI.state);
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_LOBBY && status() == "JoinedLobby", 100));
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_LOBBY && status() == "JoinedLobby", 100));
 		Assert.Equal(3, GameUI.regionID);
 		Assert.Equal(CloudRegionCode.eu, PhotonNetwork.PhotonServerSettings.PreferredRegion);
 		Assert.Equal("eu", PhotonNetwork.networkingPeer.ServerAddress);
@@ -66,15 +66,15 @@ public class MultiplayerTests : GameTest {
 	public void renameCutsALongNameAndFillsAnEmptyOne () {
 		enterLobby();
 		InputField field = GameUI.objUI.transform.Find("uiLobby/inputField").GetComponent<InputField>();
-		Run("press btnName");
-		Run("type inputField Maximilianus77");
-		Run("press btnPhotonRenameComplete");
+		run("press btnName");
+		run("type inputField Maximilianus77");
+		run("press btnPhotonRenameComplete");
 		Assert.Equal("Maximilianus", PhotonNetwork.playerName);
 		Assert.Equal("Maximilianus", field.text);
 
-		Run("press btnName");
-		Run("type inputField");
-		Run("press btnPhotonRenameComplete");
+		run("press btnName");
+		run("type inputField");
+		run("press btnPhotonRenameComplete");
 		Assert.False(string.IsNullOrEmpty(PhotonNetwork.playerName));
 		Assert.NotEqual("Maximilianus", PhotonNetwork.playerName);
 		Assert.Equal(PhotonNetwork.playerName, field.text);
@@ -83,8 +83,8 @@ public class MultiplayerTests : GameTest {
 	[Fact]
 	public void newGameMakesThisClientMasterOfARoom () {
 		enterLobby();
-		Run("press btnPhotonNewGame");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 10));
+		run("press btnPhotonNewGame");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 10));
 		Assert.True(PhotonNetwork.inRoom);
 		Assert.True(PhotonNetwork.isMasterClient);
 		Assert.Equal(PhotonNetwork.playerName, PhotonNetwork.room.name);
@@ -95,14 +95,14 @@ public class MultiplayerTests : GameTest {
 	[Fact]
 	public void anotherClientsRoomIsListedAndJoined () {
 		enterLobby();
-		Run("other room bob stage2 2");
-		Run("other room carol choosing 1");
-		Run("other room dave stage5 5");
-		Frames(2);
-		Assert.Equal("rooms: 0: bob Stage 1-2 2p, 1: dave Stage 2-1 full", Run("rooms"));
+		run("other room bob stage2 2");
+		run("other room carol choosing 1");
+		run("other room dave stage5 5");
+		frames(2);
+		Assert.Equal("rooms: 0: bob Stage 1-2 2p, 1: dave Stage 2-1 full", run("rooms"));
 
-		Run("join 0");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_READY, 10));
+		run("join 0");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_READY, 10));
 		Assert.Equal("bob", PhotonNetwork.room.name);
 		Assert.False(PhotonNetwork.isMasterClient);
 		Assert.Equal(2, GameUI.mapID);
@@ -114,17 +114,17 @@ public class MultiplayerTests : GameTest {
 	[Fact]
 	public void aPlayerWhoLeavesLosesSeatAndCraft () {
 		enterLobby();
-		Run("press btnPhotonNewGame");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 10));
-		Run("other join ann");
-		Run("other join ben");
-		Frames(2);
+		run("press btnPhotonNewGame");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 10));
+		run("other join ann");
+		run("other join ben");
+		frames(2);
 		Assert.Equal(new[] { 1, 2, 3 }, seats());
-		Run("press btnSelectStage");
+		run("press btnSelectStage");
 		Assert.True(obj("p2") && obj("p3"));
 
-		Run("other leave 2");
-		Frames(2);
+		run("other leave 2");
+		frames(2);
 		Assert.Equal(new[] { 1, 3 }, seats());
 		Assert.Equal(1, PhotonMenu.getInstance().getSeatID("p3"));
 		Assert.False(MapManager.objectMap.ContainsKey("p2"));
@@ -134,22 +134,22 @@ public class MultiplayerTests : GameTest {
 	[Fact]
 	public void theMastersStageStartsWithBothCraftsAndTheOtherFliesByItsSends () {
 		enterLobby();
-		Run("press btnPhotonNewGame");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 10));
-		Run("other join ann");
-		Run("press btnStage1");
-		Run("press btnSelectStage");
+		run("press btnPhotonNewGame");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 10));
+		run("other join ann");
+		run("press btnStage1");
+		run("press btnSelectStage");
 		Assert.Equal(GameUI.ST_READY, GameUI.state);
 		Assert.Equal("stage1", PhotonNetwork.room.customProperties["map"]);
 		Assert.True(obj("p1") && obj("p2"));
 		Assert.Same(Player.GetMyPlayer(), obj("p1"));
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_GAME, 100));
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_GAME, 100));
 
 		GameObj ann = obj("p2");
 		Vector3 target = MapManager.targetCamPos + new Vector3(5, 3, 0);
 		float before = flatDistance(ann.transform.position, target);
-		Run("other fly 2 " + target.x + " " + target.y);
-		Frames(30);
+		run("other fly 2 " + target.x + " " + target.y);
+		frames(30);
 		Assert.Equal(GameObj.S_FLYTO, ann.state);
 		Assert.Contains(PhotonCloud.sent, s => s.method == "rpcAction" && (string)s.args[0] == "p1");
 		Assert.True(flatDistance(ann.transform.position, target) < before / 2);
@@ -159,19 +159,19 @@ public class MultiplayerTests : GameTest {
 	public void aDeadPlayersTokenRevivesThem () {
 		startGameWithAnn();
 		GameObj dead = obj("p2");
-		Run("other die 2");
-		Frames(2);
+		run("other die 2");
+		frames(2);
 		GameObj token = obj("respawnp2");
 		Assert.True(token);
 		Assert.Equal("p2", token.targetID);
 
 		// Someone picks the token up: the dead craft and the token go, and ann's next send brings her new craft.
 		PhotonCloud.rpc(2, "rpcRespawn", "p2");
-		Frames(2);
+		frames(2);
 		Assert.False(MapManager.objectMap.ContainsKey("respawnp2"));
 		Assert.False(MapManager.objectMap.ContainsKey("p2"));
-		Run("other fly 2 " + MapManager.targetCamPos.x + " " + MapManager.targetCamPos.y);
-		Frames(2);
+		run("other fly 2 " + MapManager.targetCamPos.x + " " + MapManager.targetCamPos.y);
+		frames(2);
 		Assert.True(obj("p2"));
 		Assert.NotSame(dead, obj("p2"));
 		Assert.NotEqual(GameObj.S_DIE, obj("p2").state);
@@ -181,11 +181,11 @@ public class MultiplayerTests : GameTest {
 	[Fact]
 	public void aDroppedConnectionShowsThePopupAndOkGoesToTheTitle () {
 		startGameWithAnn();
-		Run("other drop");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_DISCONNECTLOBBY, 10));
-		Assert.Contains("popup popupDisconnect", Run("state"));
+		run("other drop");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_DISCONNECTLOBBY, 10));
+		Assert.Contains("popup popupDisconnect", run("state"));
 		Assert.False(PhotonNetwork.inRoom);
-		Assert.Equal("pressed btnOK", Run("press btnOK"));
+		Assert.Equal("pressed btnOK", run("press btnOK"));
 		Assert.Equal(GameUI.ST_TITLE, GameUI.state);
 		Assert.False(GameUI.isMulti);
 	}
@@ -193,25 +193,25 @@ public class MultiplayerTests : GameTest {
 	[Fact]
 	public void takenNamesFullRoomsAndRefusedConnectsFail () {
 		PhotonCloud.refuseConnect = true;
-		Run("press btnMulti");
-		Run("press btnLaunch");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_DISCONNECTLOBBY, 100));
+		run("press btnMulti");
+		run("press btnLaunch");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_DISCONNECTLOBBY, 100));
 		Assert.True(PhotonMenu.getInstance().connectFailed);
 		Assert.False(PhotonNetwork.connected);
-		Run("press btnOK");
+		run("press btnOK");
 		Assert.Equal(GameUI.ST_TITLE, GameUI.state);
 
 		PhotonCloud.refuseConnect = false;
 		enterLobby();
-		Run("other room " + PhotonNetwork.playerName + " stage1 1");
-		Run("other room dave stage5 5");
-		Frames(2);
-		Run("press btnPhotonNewGame");
+		run("other room " + PhotonNetwork.playerName + " stage1 1");
+		run("other room dave stage5 5");
+		frames(2);
+		run("press btnPhotonNewGame");
 		Assert.StartsWith("Error: Can't create room", status());
 		Assert.False(PhotonNetwork.inRoom);
 
-		Run("join 1");
-		Frames(2);
+		run("join 1");
+		frames(2);
 		Assert.False(PhotonNetwork.inRoom);
 		Assert.Equal(GameUI.ST_LOBBY, GameUI.state);
 		Assert.Equal(5, PhotonCloud.rooms.Find(r => r.name == "dave").playerCount);
@@ -220,14 +220,14 @@ public class MultiplayerTests : GameTest {
 	[Fact]
 	public void singlePlayerSendsNothing () {
 		enterLobby();
-		Run("press btnPhotonBack");
+		run("press btnPhotonBack");
 		Assert.Equal(GameUI.ST_TITLE, GameUI.state);
-		StartStage(1, 1);
-		Run("hold special");
-		Run("stick 1 1");
-		Frames(120);
-		Run("release special");
-		Frames(120);
+		startStage(1, 1);
+		run("hold special");
+		run("stick 1 1");
+		frames(120);
+		run("release special");
+		frames(120);
 		Assert.Equal(GameUI.ST_GAME, GameUI.state);
 		Assert.Empty(PhotonCloud.sent);
 	}

@@ -14,22 +14,22 @@ public class StageTests : GameTest {
 	}
 
 	static void releaseSpecial () {
-		Run("hold special");
-		Run("run 2");
-		Run("release special");
+		run("hold special");
+		run("run 2");
+		run("release special");
 	}
 
 	// A pickup put where the craft is; spawned ones are built like the drops the game makes.
 	static GameObject putOnCraft (GameObject pickup) {
 		pickup.transform.position = craft().transform.position;
-		Run("run 2");
+		run("run 2");
 		return pickup;
 	}
 
 	static GameObject spawnOnCraft (int spawnID) {
 		GameObject obj = Object.Instantiate(MapManager.GetInstance().spawnList[spawnID], craft().transform.position, Quaternion.identity);
 		obj.transform.parent = MapManager.rootRoom.transform;
-		Run("run 2");
+		run("run 2");
 		return obj;
 	}
 
@@ -39,42 +39,42 @@ public class StageTests : GameTest {
 	}
 
 	[Fact]
-	public void LaunchScrollsTheCraftSteersInsideTheScreenFiresAndSpendsSpecials () {
-		StartStage(1, 1);
+	public void launchScrollsTheCraftSteersInsideTheScreenFiresAndSpendsSpecials () {
+		startStage(1, 1);
 		Vector3 cam = MyCamera.getInstance().transform.position;
-		Run("run 60");
+		run("run 60");
 		Assert.True(MyCamera.getInstance().transform.position.x > cam.x + 7);
 		Assert.Equal(cam.y, MyCamera.getInstance().transform.position.y);
 		Assert.True(GameUI.distanceDone > 7);
 
-		Run("stick 1 0");
-		Run("run 150");
+		run("stick 1 0");
+		run("run 150");
 		float rightEdge = MapManager.targetCamPos.x + MapManager.camRangeX - 3;
 		Assert.InRange(craft().transform.position.x, rightEdge - 1, rightEdge + 0.2f);
-		Run("stick 0 1");
-		Run("run 150");
+		run("stick 0 1");
+		run("run 150");
 		float topEdge = MapManager.targetCamPos.y + MapManager.camRangeY - 2;
 		Assert.InRange(craft().transform.position.y, topEdge - 1, topEdge + 0.2f);
-		Run("stick 0 0");
+		run("stick 0 0");
 
-		Assert.True(RunUntil(() => System.Array.Exists(Object.FindObjectsOfType<Weapon>(), w => w.objParent == craft() && w.teamID == craft().teamID && w.weaponType < 8), 40));
+		Assert.True(runUntil(() => System.Array.Exists(Object.FindObjectsOfType<Weapon>(), w => w.objParent == craft() && w.teamID == craft().teamID && w.weaponType < 8), 40));
 
 		int ammo = GameUI.myAmmo;
 		releaseSpecial();
 		Assert.Equal(ammo - 1, GameUI.myAmmo);
 		Assert.Single(specialsOfMine());
 		while (GameUI.myAmmo > 0) {
-			Run("run 40");
+			run("run 40");
 			releaseSpecial();
 		}
-		Run("run 40");
+		run("run 40");
 		Weapon[] specials = specialsOfMine();
 		releaseSpecial();
 		Assert.Equal(0, GameUI.myAmmo);
 		Assert.Equal(Common.FrameCount(), (int)Common.soundFrame["noammo"]);
 		Assert.DoesNotContain(specialsOfMine(), w => System.Array.IndexOf(specials, w) < 0);
 
-		Assert.True(RunUntil(() => GameUI.camBound.camBoundID == 1, 700));
+		Assert.True(runUntil(() => GameUI.camBound.camBoundID == 1, 700));
 		Assert.Equal(GameUI.ST_GAME, GameUI.state);
 		Assert.InRange(MyCamera.getInstance().transform.position.x, 79, 81);
 		Assert.InRange(GameUI.distanceDone, 79, 81);
@@ -82,11 +82,11 @@ public class StageTests : GameTest {
 	}
 
 	[Fact]
-	public void CoinsAndPowerUpsArePickedUpAndTheSecondPowerLevelBringsAPet () {
-		StartStage(1, 1);
-		Run("stick 1 0");
-		Run("run 80");
-		Run("stick 0 0");
+	public void coinsAndPowerUpsArePickedUpAndTheSecondPowerLevelBringsAPet () {
+		startStage(1, 1);
+		run("stick 1 0");
+		run("run 80");
+		run("stick 0 0");
 		GameObject coin = putOnCraft(GameObject.Find("itemcoin10"));
 		Assert.Equal(510, GameUI.myCoin);
 		Assert.Equal(10, GameUI.coinCollectCount);
@@ -107,11 +107,11 @@ public class StageTests : GameTest {
 
 	// At power level 5 the second pet joins, and later power-ups pay 50 coins instead.
 	[Fact]
-	public void PowerLevelStopsAtFiveWherePowerUpsTurnIntoCoins () {
-		StartStage(1, 1);
-		Run("stick 1 0");
-		Run("run 80");
-		Run("stick 0 0");
+	public void powerLevelStopsAtFiveWherePowerUpsTurnIntoCoins () {
+		startStage(1, 1);
+		run("stick 1 0");
+		run("run 80");
+		run("stick 0 0");
 		for (int i = 1; i <= 5; i++) {
 			spawnOnCraft(3);
 			Assert.Equal(i, GameUI.powerLv);
@@ -125,97 +125,97 @@ public class StageTests : GameTest {
 	}
 
 	[Fact]
-	public void FireBreaksTheCrateWhichDropsItsPowerUp () {
-		StartStage(1, 1);
-		Run("run 60");
+	public void fireBreaksTheCrateWhichDropsItsPowerUp () {
+		startStage(1, 1);
+		run("run 60");
 		// The crate (at x 100) is put in the line of fire; a breakable keeps its place in pos.
 		Breakable crate = GameObject.Find("crate").GetComponent<Breakable>();
 		crate.transform.position = crate.pos = craft().transform.position + Vector3.right * 10;
-		Assert.True(RunUntil(() => crate == null, 120));
+		Assert.True(runUntil(() => crate == null, 120));
 		Assert.False(MapManager.objectMap.ContainsValue(crate));
 		Pickup drop = System.Array.Find(Object.FindObjectsOfType<Pickup>(), p => p.name == "itempowup" && p.transform.position.x < 50);
 		Assert.NotNull(drop);
-		Assert.True(RunUntil(() => GameUI.powerLv == 1, 300));
+		Assert.True(runUntil(() => GameUI.powerLv == 1, 300));
 		Assert.True(drop == null);
 	}
 
 	// The checkpoint on cameraBound2 is kept when the stage is left, and the stage starts from it again.
 	[Fact]
-	public void CheckpointSavesAndTheBossKillClearsTheStageAndUnlocksTheNext () {
-		StartStage(1, 1);
-		Assert.True(RunUntil(() => GameUI.checkPointID == 2, 1400));
+	public void checkpointSavesAndTheBossKillClearsTheStageAndUnlocksTheNext () {
+		startStage(1, 1);
+		Assert.True(runUntil(() => GameUI.checkPointID == 2, 1400));
 		Assert.Equal("cameraBound2", GameUI.camBound.name);
 		Assert.True(GameUI.camBound.transform.Find("checkpoint/checkpointSaved").gameObject.activeSelf);
 		Assert.False(GameUI.camBound.transform.Find("checkpoint/checkpointNotSaved").gameObject.activeSelf);
-		Run("press btnPause");
-		Run("press btnQuit");
+		run("press btnPause");
+		run("press btnQuit");
 		Assert.Equal(GameUI.ST_STAGESELECT, GameUI.state);
 		Assert.Equal(2, PlayerPrefs.GetInt("checkPointID"));
 
-		Run("press btnSelectStage");
-		Run("press btnLaunch");
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_GAME && craft(), 300));
+		run("press btnSelectStage");
+		run("press btnLaunch");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_GAME && craft(), 300));
 		Assert.Equal("cameraBound2", GameUI.camBound.name);
 		Assert.Equal(160, GameUI.distanceDone, 1);
 
-		Assert.True(RunUntil(() => GameUI.camBound == GameUI.nextBound, 800));
+		Assert.True(runUntil(() => GameUI.camBound == GameUI.nextBound, 800));
 		Assert.Single(GameUI.bossList);
-		Run("run 90");
+		run("run 90");
 		Assert.Equal(GameUI.ST_GAME, GameUI.state);
 		int coins = GameUI.myCoin;
 		Enemy boss = (Enemy)GameUI.bossList[0];
 		boss.hp = 1;
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_STAGECLEAR, 300));
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGECLEAR, 300));
 		Assert.Equal(2, GameUI.unlockedStage[0]);
 		Assert.Equal(0, GameUI.checkPointID);
 		Assert.Equal("210", GameUI.objUI.transform.Find("uiStageClear/txtBossCoin").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.True(GameUI.myCoin >= coins + 210);
 		Assert.Equal(GameUI.myCoin, PlayerPrefs.GetInt("myCoin"));
 
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 300));
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 300));
 		Assert.False(GameUI.objUI.transform.Find("tsuistageselect/stages/btnStage2/lock").gameObject.activeSelf);
 	}
 
 	[Fact]
-	public void DeadCraftContinuesAsANewCraftWithFullAmmo () {
-		StartStage(1, 1);
-		Run("run 60");
+	public void deadCraftContinuesAsANewCraftWithFullAmmo () {
+		startStage(1, 1);
+		run("run 60");
 		releaseSpecial();
 		Player dead = craft();
 		killCraft();
 		GameObject popup = GameUI.objUI.transform.Find("popupContinue").gameObject;
-		Frames(88);
+		frames(88);
 		Assert.False(popup.activeSelf);
-		Frames(2);
+		frames(2);
 		Assert.True(popup.activeSelf);
 		Assert.Equal(0, Time.timeScale);
 
-		Run("press btnContinue");
+		run("press btnContinue");
 		Assert.False(popup.activeSelf);
 		Assert.Equal(1, Time.timeScale);
 		Assert.Equal(2, GameUI.myContinue);
 		Assert.Equal(GameUI.getAmmo(GameUI.myCharID), GameUI.myAmmo);
 		Assert.NotSame(dead, craft());
-		Run("run 30");
+		run("run 30");
 		Assert.True(craft().hp > 0);
 		Assert.Equal(GameUI.ST_GAME, GameUI.state);
 	}
 
 	[Fact]
-	public void DeadCraftWithoutContinuesShowsWhoopsAndGivingUpReturnsToStageSelect () {
-		StartStage(1, 1);
-		Run("run 60");
+	public void deadCraftWithoutContinuesShowsWhoopsAndGivingUpReturnsToStageSelect () {
+		startStage(1, 1);
+		run("run 60");
 		GameUI.myContinue = 0;
 		Player dead = craft();
 		killCraft();
-		Frames(90);
-		Run("press btnContinue");
+		frames(90);
+		run("press btnContinue");
 		Assert.True(GameUI.objUI.transform.Find("popupwhoops").gameObject.activeSelf);
 		Assert.Equal(0, GameUI.myContinue);
 		Assert.Same(dead, craft());
 
-		Run("press btnNo");
-		Run("press btnDontContinue");
+		run("press btnNo");
+		run("press btnDontContinue");
 		Assert.Equal(GameUI.ST_STAGESELECT, GameUI.state);
 		Assert.Equal(0, GameUI.powerLv);
 		Assert.Equal(1, Time.timeScale);

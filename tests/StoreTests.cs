@@ -35,9 +35,9 @@ public class StoreTests : GameTest {
 
 	// The achievements list as btnAchievement prints it, from the title through the ranking screen.
 	static string achievements () {
-		Run("press btnRankings");
-		string list = captured(w => Run("press btnAchievement"));
-		Run("press btnBackRanking");
+		run("press btnRankings");
+		string list = captured(w => run("press btnAchievement"));
+		run("press btnBackRanking");
 		return list;
 	}
 
@@ -47,18 +47,18 @@ public class StoreTests : GameTest {
 	}
 
 	static void quitToTitle () {
-		Run("press btnPause");
-		Run("press btnQuit");
-		Run("press btnBackStageSelect");
+		run("press btnPause");
+		run("press btnQuit");
+		run("press btnBackStageSelect");
 		Assert.Equal(GameUI.ST_TITLE, GameUI.state);
 	}
 
 	[Fact]
 	public void unpaidPurchasesInTheShopCloseThePopupAndGrantNothing () {
-		Run("press btnTitleShop");
+		run("press btnTitleShop");
 		foreach (string button in new string[] { "btnPurchaseCoin1", "btnPurchaseContinueInStore", "btnPurchaseUpgradePack" }) {
-			Assert.Equal("pressed " + button, Run("press " + button));
-			Frames(2);
+			Assert.Equal("pressed " + button, run("press " + button));
+			frames(2);
 			Assert.False(isShown("tsuistore/popupConnecting"), button);
 		}
 		Assert.Equal(500, GameUI.myCoin);
@@ -70,10 +70,10 @@ public class StoreTests : GameTest {
 
 	[Fact]
 	public void restorePurchasesAnswers () {
-		Run("press btnTitleShop");
+		run("press btnTitleShop");
 		string log = captured(w => {
-			Run("press btnPurchaseRestore");
-			Frames(2);
+			run("press btnPurchaseRestore");
+			frames(2);
 		});
 		Assert.Contains("restore 0 products", log);
 		Assert.False(isShown("tsuistore/popupConnecting"));
@@ -82,12 +82,12 @@ public class StoreTests : GameTest {
 
 	[Fact]
 	public void videosGrantCoinsAndAContinue () {
-		Run("press btnTitleShop");
-		Run("press btnWatchVideoForCoin");
-		Frames(2);
+		run("press btnTitleShop");
+		run("press btnWatchVideoForCoin");
+		frames(2);
 		Assert.Equal(600, GameUI.myCoin);
-		Run("press btnWatchVideoForContinue");
-		Frames(2);
+		run("press btnWatchVideoForContinue");
+		frames(2);
 		Assert.Equal(4, GameUI.myContinue);
 		Assert.Equal("600", text("txtCoin"));
 		Assert.Equal("4", text("txtContinue"));
@@ -96,12 +96,12 @@ public class StoreTests : GameTest {
 	[Fact]
 	public void achievementsListTheBossKillAndTheDeath () {
 		string before = achievements();
-		StartStage(1, 1);
+		startStage(1, 1);
 		Player player = Player.GetMyPlayer();
 		player.setState(player.dieState);
 		Enemy boss = GameObject.Find("bosscrushinator").GetComponent<Enemy>();
 		boss.setState(boss.dieState);
-		Frames(3);
+		frames(3);
 		quitToTitle();
 		string after = achievements();
 		Assert.Contains("ACHIEVEMENT_ID_1 unlocked", after);
@@ -111,14 +111,14 @@ public class StoreTests : GameTest {
 
 	[Fact]
 	public void theFirstDeathSubmitsARatingTheRankingScreenShows () {
-		StartStage(1, 1);
+		startStage(1, 1);
 		Player player = Player.GetMyPlayer();
 		player.setState(player.dieState);
-		Frames(3);
+		frames(3);
 		Assert.Equal(1, GameUI.myRank);
 		Assert.Equal(0, GameUI.myRating);
 		quitToTitle();
-		Run("press btnRankings");
+		run("press btnRankings");
 		Assert.Equal("#1", text("txtRank"));
 		Assert.Equal("0", text("txtRating"));
 	}
@@ -127,45 +127,45 @@ public class StoreTests : GameTest {
 	public void languageButtonsCycleAndTheUnlockPopupAndRevivalFollow () {
 		string start = LocalizationManager.CurrentLanguage;
 		try {
-			Run("press btnOptions");
+			run("press btnOptions");
 			int index = Array.IndexOf(languages, text("txtLanguage"));
 			Assert.True(index >= 0);
 			for (int i = 1; i <= languages.Length; i++) {
-				Run("press btnLanuageRight");
+				run("press btnLanuageRight");
 				Assert.Equal(languages[(index + i) % languages.Length], text("txtLanguage"));
 			}
-			Run("press btnLanguageLeft");
+			run("press btnLanguageLeft");
 			Assert.Equal(languages[(index + languages.Length - 1) % languages.Length], text("txtLanguage"));
-			Assert.True(RunUntil(() => {
-				Run("press btnLanguageLeft");
+			Assert.True(runUntil(() => {
+				run("press btnLanguageLeft");
 				return text("txtLanguage") == "Spanish";
 			}, languages.Length));
 			Assert.Equal("Spanish", LocalizationManager.CurrentLanguage);
-			Run("press btnBackOptions");
+			run("press btnBackOptions");
 
-			Run("press btnStart");
-			Run("press BtnQuest1");
-			Run("press btnStage1");
-			Run("press btnSelectStage");
-			Run("press btnPet1");
+			run("press btnStart");
+			run("press BtnQuest1");
+			run("press btnStage1");
+			run("press btnSelectStage");
+			run("press btnPet1");
 			Assert.True(isShown("tsuicharselect/popupUnlock"));
 			Assert.StartsWith("Desbloquear ", text("tsuicharselect/popupUnlock/txtUnlockChar"));
-			Run("press btnNo");
-			Run("press btnBackCharSelect");
-			Run("press btnBackStageSelect");
+			run("press btnNo");
+			run("press btnBackCharSelect");
+			run("press btnBackStageSelect");
 
 			// In a multiplayer game the dead player's revival token shows the waiting text.
-			Run("press btnMulti");
-			Run("press btnLaunch");
-			Assert.True(RunUntil(() => GameUI.state == GameUI.ST_LOBBY, 100));
-			Run("press btnPhotonNewGame");
-			Run("press BtnQuest1");
-			Run("press btnStage1");
-			Run("press btnSelectStage");
-			Assert.True(RunUntil(() => GameUI.state == GameUI.ST_GAME && Player.GetMyPlayer(), 200));
+			run("press btnMulti");
+			run("press btnLaunch");
+			Assert.True(runUntil(() => GameUI.state == GameUI.ST_LOBBY, 100));
+			run("press btnPhotonNewGame");
+			run("press BtnQuest1");
+			run("press btnStage1");
+			run("press btnSelectStage");
+			Assert.True(runUntil(() => GameUI.state == GameUI.ST_GAME && Player.GetMyPlayer(), 200));
 			Player player = Player.GetMyPlayer();
 			player.setState(player.dieState);
-			Assert.True(RunUntil(() => isShown("txtLarge"), 60));
+			Assert.True(runUntil(() => isShown("txtLarge"), 60));
 			Assert.Equal("ESPERANDO REANIMACIÓN", text("txtLarge"));
 		} finally {
 			LocalizationManager.CurrentLanguage = start;
@@ -182,19 +182,19 @@ public class StoreTests : GameTest {
 		string proxy = Environment.GetEnvironmentVariable("http_proxy");
 		Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + port);
 		try {
-			Run("press btnOptions");
+			run("press btnOptions");
 			for (int i = 0; i < 10; i++) {
-				Run("press btnSecret");
+				run("press btnSecret");
 			}
-			Frames(1);
+			frames(1);
 			Assert.True(isShown("popupRedeem"));
-			Assert.Equal("typed into inputText", Run("type inputText FREECOINS"));
+			Assert.Equal("typed into inputText", run("type inputText FREECOINS"));
 			string log = captured(w => {
-				Run("press btnPopupRedeemOK");
+				run("press btnPopupRedeemOK");
 				Assert.False(isShown("popupRedeem"));
 				DateTime end = DateTime.Now.AddSeconds(5);
 				while (!w.ToString().Contains("request ") && DateTime.Now < end) {
-					Frames(1);
+					frames(1);
 				}
 			});
 			Assert.Contains("coupon server refused: GET http://coupons.example/coupon/FREECOINS", log);
@@ -209,18 +209,18 @@ public class StoreTests : GameTest {
 
 	[Fact]
 	public void paidAnswersGrantAndAnUnpaidContinueUnblocksTheButtons () {
-		Run("press btnTitleShop");
+		run("press btnTitleShop");
 		StoreService.nextAnswerPaid = true;
-		Run("press btnPurchaseCoin2");
-		Frames(2);
+		run("press btnPurchaseCoin2");
+		frames(2);
 		Assert.Equal(100500, GameUI.myCoin);
 		Assert.False(isShown("tsuistore/popupConnecting"));
 
 		StoreService.nextAnswerPaid = true;
 		StoreService.ownedProducts.Add("toonshooters2upgradepack");
 		try {
-			Run("press btnPurchaseRestore");
-			Frames(2);
+			run("press btnPurchaseRestore");
+			frames(2);
 		} finally {
 			StoreService.ownedProducts.Clear();
 		}
@@ -228,24 +228,24 @@ public class StoreTests : GameTest {
 		Assert.True(GameUI.unlockedChar[GameUI.MAX_CHAR_ID - 1]);
 		Assert.Equal(120500, GameUI.myCoin);
 		Assert.Equal(23, GameUI.myContinue);
-		Run("press btnShopBack");
+		run("press btnShopBack");
 
 		// A player out of continues asks to buy one in the continue popup; the store answers unpaid.
-		StartStage(1, 1);
+		startStage(1, 1);
 		GameUI.myContinue = 0;
 		Player player = Player.GetMyPlayer();
 		player.setState(player.dieState);
-		Assert.True(RunUntil(() => isShown("popupContinue"), 100));
-		Run("press btnContinue");
+		Assert.True(runUntil(() => isShown("popupContinue"), 100));
+		run("press btnContinue");
 		Assert.True(isShown("popupwhoops"));
-		Run("press btnYes");
-		Frames(2);
+		run("press btnYes");
+		frames(2);
 		UICanvases ui = GameUI.objUI.GetComponent<UICanvases>();
 		Assert.False(ui.isBlockBtnContinueBuy);
 		Assert.False(isShown("popupwhoops"));
 		Assert.False(isShown("popupConnecting"));
 		Assert.Equal(0, GameUI.myContinue);
-		Assert.Equal("pressed btnDontContinue", Run("press btnDontContinue"));
-		Assert.True(RunUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 5));
+		Assert.Equal("pressed btnDontContinue", run("press btnDontContinue"));
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 5));
 	}
 }
