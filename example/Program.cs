@@ -151,6 +151,11 @@ public static class Program {
 			+ " checkpoint " + GameUI.checkPointID + " distance " + Mathf.RoundToInt(GameUI.distanceDone) + "/" + Mathf.RoundToInt(GameUI.distanceTotal)
 			+ " kills " + GameUI.killCount + " damage " + Mathf.RoundToInt(GameUI.damageDone) + " bosses " + GameUI.bossList.Count
 			+ " paused " + GameUI.isPaused;
+		if (GameUI.isMulti) {
+			foreach (PhotonPlayer seat in PhotonMenu.getInstance().playerList) {
+				s += " seat p" + seat.ID + (MapManager.objectMap.ContainsKey("p" + seat.ID) ? "(craft)" : string.Empty);
+			}
+		}
 		if (p) {
 			s += " hp " + p.hp + "/" + p.maxHP + " pos " + p.transform.position;
 		}
