@@ -13,9 +13,7 @@ public static class PhotonCloud
 {
     public class SentRPC
     {
-        public int senderID;
         public string method;
-        public PhotonTargets target;
         public object[] args;
     }
 
@@ -89,20 +87,6 @@ public static class PhotonCloud
         }
         toRoom(r, "OnPhotonPlayerDisconnected", player);
         roomListChanged();
-    }
-
-    /// <summary>
-    /// The room's master sets properties: merged, and OnPhotonCustomRoomPropertiesChanged for
-    /// this client when it is in that room.
-    /// </summary>
-    public static void setRoomProperties(string roomName, Hashtable props)
-    {
-        Room r = findRoom(roomName);
-        if (r != null)
-        {
-            r.merge(props);
-            roomChanged(r);
-        }
     }
 
     /// <summary>

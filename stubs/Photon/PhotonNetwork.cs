@@ -9,7 +9,6 @@ public enum ClientState
     JoinedLobby,
     Joining,
     Joined,
-    Leaving,
     Disconnecting,
     Disconnected
 }
@@ -161,25 +160,6 @@ public static class PhotonNetwork
             }
             enterRoom(r);
             PhotonCloud.send("OnJoinedRoom");
-        });
-        return true;
-    }
-
-    public static bool LeaveRoom()
-    {
-        if (room == null)
-        {
-            return false;
-        }
-        connectionStateDetailed = ClientState.Leaving;
-        PhotonCloud.later(() =>
-        {
-            if (connectionStateDetailed != ClientState.Leaving)
-            {
-                return;
-            }
-            leaveRoom();
-            toLobby();
         });
         return true;
     }

@@ -7,8 +7,7 @@ using UnityEngine;
 public enum PhotonTargets
 {
     All,
-    Others,
-    MasterClient
+    Others
 }
 
 [AttributeUsage(AttributeTargets.Method)]
@@ -32,7 +31,7 @@ public class PhotonView : MonoBehaviour
 
     /// <summary>
     /// Nothing is sent outside a room. In a room the call goes on PhotonCloud.sent for the other
-    /// clients; All, and MasterClient on the master, also run it here at once.
+    /// clients; All also runs it here at once.
     /// </summary>
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
@@ -40,11 +39,8 @@ public class PhotonView : MonoBehaviour
         {
             return;
         }
-        bool isLocal = target == PhotonTargets.All || (target == PhotonTargets.MasterClient && PhotonNetwork.isMasterClient);
-        if (!(target == PhotonTargets.MasterClient && isLocal))
-        {
-            PhotonCloud.sent.Add(new PhotonCloud.SentRPC() { senderID = PhotonNetwork.player.ID, method = methodName, target = target, args = parameters });
-        }
+        bool isLocal = target == PhotonTargets.All;
+        PhotonCloud.sent.Add(new PhotonCloud.SentRPC() { method = methodName, args = parameters });
         if (isLocal)
         {
             invoke(methodName, parameters);

@@ -17,7 +17,6 @@ namespace UnityEngine {
 		public static void Step() {
 			stepIndex++;
 			FlushDestroys();
-			Time.time += Time.deltaTime;
 			foreach (MonoBehaviour b in behaviours.ToArray()) {
 				if (Live(b)) EnsureStarted(b);
 			}
@@ -54,7 +53,6 @@ namespace UnityEngine {
 			Physics.Reset();
 			Input.Clear();
 			Time.timeScale = 1;
-			Time.time = 0;
 			Time.frameCount = 0;
 		}
 
@@ -254,13 +252,8 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		public static float time;
 		public static float timeScale = 1;
 		public static int frameCount;
 		public static float fixedDeltaTime = 1f / 60;
-
-		public static float deltaTime {
-			get { return timeScale * (1f / 60); }
-		}
 	}
 }

@@ -29,10 +29,6 @@ namespace UnityEngine {
 			get { return tr; }
 		}
 
-		public GameObject gameObject {
-			get { return this; }
-		}
-
 		public bool activeSelf {
 			get { return activeSelfValue; }
 		}

@@ -101,10 +101,6 @@ namespace UnityEngine {
 		public Color color = Color.white;
 	}
 
-	public class AnimationClip : Object {
-		public float length = 1;
-	}
-
 	[Serializable]
 	public class AnimationState {
 		public string name;
@@ -123,10 +119,9 @@ namespace UnityEngine {
 		}
 	}
 
-	// Keeps the named states and which one plays; nothing is animated.
+	// Keeps the named states; nothing is animated.
 	public class Animation : Behaviour {
 		List<AnimationState> states = new List<AnimationState>();
-		string playing;
 
 		public AnimationState this[string name] {
 			get {
@@ -137,27 +132,14 @@ namespace UnityEngine {
 			}
 		}
 
-		public void AddClip(AnimationClip clip, string newName) {
-			AnimationState s = new AnimationState();
-			s.name = newName;
-			s.length = clip.length;
-			states.Add(s);
-		}
-
-		public bool isPlaying {
-			get { return playing != null; }
-		}
-
 		public bool Play(string name) {
 			AnimationState s = this[name];
 			if (s == null) return false;
 			s.time = 0;
-			playing = name;
 			return true;
 		}
 
 		public void Stop() {
-			playing = null;
 		}
 	}
 
@@ -170,14 +152,10 @@ namespace UnityEngine {
 	}
 
 	public class ParticleSystem : Component {
-		public bool isPlaying = true;
-
 		public void Play(bool withChildren) {
-			isPlaying = true;
 		}
 
 		public void Stop(bool withChildren) {
-			isPlaying = false;
 		}
 
 		public void Clear(bool withChildren) {
@@ -185,17 +163,10 @@ namespace UnityEngine {
 	}
 
 	public class AudioSource : Behaviour {
-		public AudioClip clip;
-		public float volume = 1;
-		public bool loop;
-		public bool isPlaying;
-
 		public void Play() {
-			isPlaying = true;
 		}
 
 		public void Stop() {
-			isPlaying = false;
 		}
 
 		public void PlayOneShot(AudioClip clip) {
@@ -212,43 +183,11 @@ namespace UnityEngine {
 	}
 
 	public static class QualitySettings {
-		static int level = 2;
-
 		public static void SetQualityLevel(int index) {
-			level = index;
 		}
-
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) {
-			level = index;
-		}
-
-		public static int GetQualityLevel() {
-			return level;
-		}
-	}
-
-	public enum RuntimePlatform {
-		OSXEditor = 0,
-		OSXPlayer = 1,
-		WindowsPlayer = 2,
-		WindowsEditor = 7,
-		IPhonePlayer = 8,
-		Android = 11,
-		LinuxPlayer = 13,
-		LinuxEditor = 16,
-		WebGLPlayer = 17
 	}
 
 	public static class Application {
-		public static int targetFrameRate = -1;
-		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-		public static bool isEditor = false;
-		public static string version = "1.0";
-
-		public static string persistentDataPath {
-			get { return Environment.CurrentDirectory; }
-		}
-
 		public static void OpenURL(string url) {
 			Console.WriteLine("OpenURL " + url);
 		}
@@ -261,14 +200,6 @@ namespace UnityEngine {
 	public static class Debug {
 		public static void Log(object message) {
 			Console.WriteLine(message == null ? "Null" : message.ToString());
-		}
-
-		public static void LogWarning(object message) {
-			Console.Error.WriteLine(message == null ? "Null" : message.ToString());
-		}
-
-		public static void LogError(object message) {
-			Console.Error.WriteLine(message == null ? "Null" : message.ToString());
 		}
 	}
 
@@ -293,10 +224,6 @@ namespace UnityEngine {
 		public static float GetAxisRaw(string name) {
 			float v;
 			return axes.TryGetValue(name, out v) ? v : 0;
-		}
-
-		public static float GetAxis(string name) {
-			return GetAxisRaw(name);
 		}
 
 		public static bool GetButton(string name) {

@@ -74,10 +74,6 @@ namespace UnityEngine {
 			return Cloner.Clone(original, null, true, position, rotation);
 		}
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) {
-			return Cloner.Clone(original, parent, true, position, rotation);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object {
 			return (T)Instantiate((Object)original);
 		}
@@ -88,10 +84,6 @@ namespace UnityEngine {
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
 			return (T)Instantiate((Object)original, position, rotation);
-		}
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object {
-			return (T)Instantiate((Object)original, position, rotation, parent);
 		}
 	}
 }

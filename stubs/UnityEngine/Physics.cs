@@ -46,13 +46,6 @@ namespace UnityEngine {
 			}
 		}
 
-		public Bounds bounds {
-			get {
-				Shape s = GetShape();
-				return new Bounds(s.center, s.ext * 2);
-			}
-		}
-
 		// The world shape: an axis-aligned box around the rotated box, or a sphere.
 		internal virtual Shape GetShape() {
 			return Shape.Box(transform.position, Vector3.Scale(Abs(transform.lossyScale), new Vector3(0.5f, 0.5f, 0.5f)));
@@ -94,11 +87,6 @@ namespace UnityEngine {
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2;
-		[NonSerialized] bool grounded;
-
-		public bool isGrounded {
-			get { return grounded; }
-		}
 
 		// Moves one axis at a time and stops short of solid colliders, so it slides along walls.
 		public CollisionFlags Move(Vector3 motion) {
@@ -116,7 +104,6 @@ namespace UnityEngine {
 				}
 				transform.position += dir * move;
 			}
-			grounded = (flags & CollisionFlags.Below) != 0;
 			return flags;
 		}
 
@@ -210,31 +197,18 @@ namespace UnityEngine {
 	}
 
 	public struct RaycastHit {
-		public Vector3 point;
-		public Vector3 normal;
 		public float distance;
-		public Collider collider;
-
-		public Transform transform {
-			get { return collider != null ? collider.transform : null; }
-		}
 	}
 
 	public class Collision {
 		public Collider collider;
-		public Vector3 relativeVelocity;
 
 		public GameObject gameObject {
 			get { return collider.gameObject; }
 		}
-
-		public Transform transform {
-			get { return collider.transform; }
-		}
 	}
 
 	public static class Physics {
-		public const int DefaultRaycastLayers = -5;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static HashSet<long> touching = new HashSet<long>();
 
@@ -244,14 +218,6 @@ namespace UnityEngine {
 
 		static bool Usable(Collider c) {
 			return !c.destroyed && c.enabled && c.go.activeInHierarchy;
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) {
-			return Raycast(ray.origin, ray.direction, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) {
-			return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, DefaultRaycastLayers);
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) {
@@ -269,9 +235,6 @@ namespace UnityEngine {
 				if (t < 0 || t > maxDistance || (hit && t >= hitInfo.distance)) continue;
 				hit = true;
 				hitInfo.distance = t;
-				hitInfo.point = origin + dir * t;
-				hitInfo.normal = normal;
-				hitInfo.collider = c;
 			}
 			return hit;
 		}
@@ -307,9 +270,6 @@ namespace UnityEngine {
 					if (t < 0 || t > maxDistance || (hit && t >= hitInfo.distance)) continue;
 					hit = true;
 					hitInfo.distance = t;
-					hitInfo.point = ms.center + dir * t;
-					hitInfo.normal = normal;
-					hitInfo.collider = other;
 				}
 			}
 			return hit;
@@ -371,8 +331,6 @@ namespace UnityEngine {
 			if (!trigger) {
 				Collision col = new Collision();
 				col.collider = other;
-				Rigidbody ra = self.attachedRigidbody, rb = other.attachedRigidbody;
-				col.relativeVelocity = (ra != null ? ra.velocity : Vector3.zero) - (rb != null ? rb.velocity : Vector3.zero);
 				arg = col;
 			}
 			string message = trigger ? "OnTriggerEnter" : "OnCollisionEnter";

@@ -99,10 +99,6 @@ namespace UnityEngine {
 			return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
 		}
 
-		public static float GetFloat(string key) {
-			return GetFloat(key, 0);
-		}
-
 		public static float GetFloat(string key, float defaultValue) {
 			string v = Get(key, 'f');
 			return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
@@ -115,20 +111,6 @@ namespace UnityEngine {
 		public static string GetString(string key, string defaultValue) {
 			string v = Get(key, 's');
 			return v == null ? defaultValue : v;
-		}
-
-		public static bool HasKey(string key) {
-			return Values().ContainsKey(key);
-		}
-
-		public static void DeleteKey(string key) {
-			Values().Remove(key);
-			Save();
-		}
-
-		public static void DeleteAll() {
-			Values().Clear();
-			Save();
 		}
 	}
 }

@@ -15,19 +15,9 @@ namespace UnityEngine {
 			set { localPos = value; }
 		}
 
-		public Quaternion localRotation {
-			get { return localRot; }
-			set { localRot = value; }
-		}
-
 		public Vector3 localScale {
 			get { return localScl; }
 			set { localScl = value; }
-		}
-
-		public Vector3 localEulerAngles {
-			get { return localRot.eulerAngles; }
-			set { localRot = Quaternion.Euler(value); }
 		}
 
 		public Vector3 position {
@@ -56,10 +46,6 @@ namespace UnityEngine {
 
 		public Vector3 up {
 			get { return rotation * Vector3.up; }
-		}
-
-		public Vector3 right {
-			get { return rotation * Vector3.right; }
 		}
 
 		public Vector3 TransformPoint(Vector3 p) {
@@ -105,14 +91,6 @@ namespace UnityEngine {
 			if (was != now) Engine.ActivationChanged(go, now);
 		}
 
-		public int childCount {
-			get { return children.Count; }
-		}
-
-		public Transform GetChild(int index) {
-			return children[index];
-		}
-
 		// Each part of the path names a direct child; inactive children are found too.
 		public Transform Find(string path) {
 			Transform t = this;
@@ -136,14 +114,6 @@ namespace UnityEngine {
 
 		public IEnumerator GetEnumerator() {
 			return children.ToArray().GetEnumerator();
-		}
-
-		public void LookAt(Transform target) {
-			LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp) {
-			LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition) {
