@@ -1,4 +1,5 @@
 // Stand-in for PUN's PhotonNetwork: this client's side of the Photon cloud kept by PhotonCloud.
+using System;
 using System.Collections.Generic;
 
 public enum ClientState
@@ -109,17 +110,8 @@ public static class PhotonNetwork
     /// </summary>
     public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
     {
-        if (connectionStateDetailed != ClientState.JoinedLobby && connectionStateDetailed != ClientState.ConnectedToMaster)
+        return joining(() =>
         {
-            return false;
-        }
-        connectionStateDetailed = ClientState.Joining;
-        PhotonCloud.later(() =>
-        {
-            if (connectionStateDetailed != ClientState.Joining)
-            {
-                return;
-            }
             if (PhotonCloud.findRoom(roomName) != null)
             {
                 toLobby();
@@ -132,7 +124,6 @@ public static class PhotonNetwork
             PhotonCloud.send("OnCreatedRoom");
             PhotonCloud.send("OnJoinedRoom");
         });
-        return true;
     }
 
     /// <summary>
@@ -140,17 +131,8 @@ public static class PhotonNetwork
     /// </summary>
     public static bool JoinRoom(string roomName)
     {
-        if (connectionStateDetailed != ClientState.JoinedLobby && connectionStateDetailed != ClientState.ConnectedToMaster)
+        return joining(() =>
         {
-            return false;
-        }
-        connectionStateDetailed = ClientState.Joining;
-        PhotonCloud.later(() =>
-        {
-            if (connectionStateDetailed != ClientState.Joining)
-            {
-                return;
-            }
             Room r = PhotonCloud.findRoom(roomName);
             if (r == null || !r.open || r.playerCount >= r.maxPlayers)
             {
@@ -160,6 +142,26 @@ public static class PhotonNetwork
             }
             enterRoom(r);
             PhotonCloud.send("OnJoinedRoom");
+        });
+    }
+
+    /// <summary>
+    /// Creating or joining is refused outside the lobby; the server answers on the next step,
+    /// unless the connection has changed by then.
+    /// </summary>
+    static bool joining(Action answer)
+    {
+        if (connectionStateDetailed != ClientState.JoinedLobby && connectionStateDetailed != ClientState.ConnectedToMaster)
+        {
+            return false;
+        }
+        connectionStateDetailed = ClientState.Joining;
+        PhotonCloud.later(() =>
+        {
+            if (connectionStateDetailed == ClientState.Joining)
+            {
+                answer();
+            }
         });
         return true;
     }
