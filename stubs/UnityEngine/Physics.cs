@@ -153,8 +153,7 @@ namespace UnityEngine {
 		}
 
 		// Distance along dir (unit) at which a ray enters the shape grown by grow; -1 when it misses or starts inside.
-		public float Cast(Vector3 origin, Vector3 dir, Vector3 grow, float growRadius, out Vector3 normal) {
-			normal = Vector3.zero;
+		public float Cast(Vector3 origin, Vector3 dir, Vector3 grow, float growRadius) {
 			if (sphere) {
 				float r = radius + growRadius;
 				Vector3 m = origin - center;
@@ -162,13 +161,10 @@ namespace UnityEngine {
 				if (c <= 0) return -1;
 				float disc = b * b - c;
 				if (b > 0 || disc < 0) return -1;
-				float t = -b - (float)Math.Sqrt(disc);
-				normal = Vector3.Normalize(origin + dir * t - center);
-				return t;
+				return -b - (float)Math.Sqrt(disc);
 			}
 			Vector3 e = ext + grow;
 			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-			int axis = 0;
 			for (int i = 0; i < 3; i++) {
 				float o = i == 0 ? origin.x - center.x : (i == 1 ? origin.y - center.y : origin.z - center.z);
 				float d = i == 0 ? dir.x : (i == 1 ? dir.y : dir.z);
@@ -183,15 +179,10 @@ namespace UnityEngine {
 					t1 = t2;
 					t2 = tmp;
 				}
-				if (t1 > tmin) {
-					tmin = t1;
-					axis = i;
-				}
+				if (t1 > tmin) tmin = t1;
 				if (t2 < tmax) tmax = t2;
 			}
 			if (tmin > tmax || tmin < 0) return -1;
-			float s = axis == 0 ? -Math.Sign(dir.x) : (axis == 1 ? -Math.Sign(dir.y) : -Math.Sign(dir.z));
-			normal = axis == 0 ? new Vector3(s, 0, 0) : (axis == 1 ? new Vector3(0, s, 0) : new Vector3(0, 0, s));
 			return tmin;
 		}
 	}
@@ -230,8 +221,7 @@ namespace UnityEngine {
 			bool hit = false;
 			foreach (Collider c in colliders()) {
 				if (!Usable(c) || (layerMask & (1 << c.go.layer)) == 0) continue;
-				Vector3 normal;
-				float t = c.GetShape().Cast(origin, dir, Vector3.zero, 0, out normal);
+				float t = c.GetShape().Cast(origin, dir, Vector3.zero, 0);
 				if (t < 0 || t > maxDistance || (hit && t >= hitInfo.distance)) continue;
 				hit = true;
 				hitInfo.distance = t;
@@ -263,10 +253,9 @@ namespace UnityEngine {
 				foreach (Collider other in all) {
 					if (!Usable(other) || (other.isTrigger && !hitTriggers) || own(other)) continue;
 					Shape os = other.GetShape();
-					Vector3 normal;
 					float t;
-					if (ms.sphere && os.sphere) t = os.Cast(ms.center, dir, Vector3.zero, ms.radius, out normal);
-					else t = Shape.Box(os.center, os.ext).Cast(ms.center, dir, ms.ext, 0, out normal);
+					if (ms.sphere && os.sphere) t = os.Cast(ms.center, dir, Vector3.zero, ms.radius);
+					else t = Shape.Box(os.center, os.ext).Cast(ms.center, dir, ms.ext, 0);
 					if (t < 0 || t > maxDistance || (hit && t >= hitInfo.distance)) continue;
 					hit = true;
 					hitInfo.distance = t;
