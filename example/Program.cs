@@ -122,7 +122,7 @@ public static class Program {
 		case "die":
 			int id = int.Parse(w[2]);
 			Vector3 pos = w[1] == "fly" ? new Vector3(float.Parse(w[3]), float.Parse(w[4]), MapManager.targetCamPos.z + 1) : MapManager.targetCamPos;
-			PhotonCloud.rpc(id, "rpcAction", "p" + id, w[1] == "fly" ? GameObj.S_FLYTO : GameObj.S_DIE, pos, Vector3.zero, w[1] == "fly" ? 100f : 0f, 0, 0, string.Empty, 0);
+			PhotonCloud.rpc("rpcAction", "p" + id, w[1] == "fly" ? GameObj.S_FLYTO : GameObj.S_DIE, pos, Vector3.zero, w[1] == "fly" ? 100f : 0f, 0, 0, string.Empty, 0);
 			return "p" + id + " sent " + w[1];
 		case "drop":
 			PhotonCloud.dropConnection();

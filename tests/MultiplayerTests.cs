@@ -166,7 +166,7 @@ public class MultiplayerTests : GameTest {
 		Assert.Equal("p2", token.targetID);
 
 		// Someone picks the token up: the dead craft and the token go, and ann's next send brings her new craft.
-		PhotonCloud.rpc(2, "rpcRespawn", "p2");
+		PhotonCloud.rpc("rpcRespawn", "p2");
 		frames(2);
 		Assert.False(MapManager.objectMap.ContainsKey("respawnp2"));
 		Assert.False(MapManager.objectMap.ContainsKey("p2"));

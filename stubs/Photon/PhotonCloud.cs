@@ -90,10 +90,10 @@ public static class PhotonCloud
     }
 
     /// <summary>
-    /// The player sends an RPC to this client: the [PunRPC] method of that name on the
+    /// Another player sends an RPC to this client: the [PunRPC] method of that name on the
     /// MonoBehaviours beside each PhotonView runs on the next step.
     /// </summary>
-    public static void rpc(int senderID, string method, params object[] args)
+    public static void rpc(string method, params object[] args)
     {
         later(() =>
         {
