@@ -47,6 +47,12 @@ public abstract class GameTest : IDisposable {
 		return condition();
 	}
 
+	// The local craft dies, as the game's crash handler ends it (setState to dieState zeroes hp).
+	protected static void killCraft () {
+		Player player = Player.GetMyPlayer();
+		player.setState(player.dieState);
+	}
+
 	// Title → stage select → character select → launch, then frames until the stage plays.
 	protected static void startStage (int quest, int stage) {
 		run("press btnStart");

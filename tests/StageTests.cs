@@ -33,11 +33,6 @@ public class StageTests : GameTest {
 		return obj;
 	}
 
-	static void killCraft () {
-		craft().hp = 0;
-		craft().setState(GameObj.S_DIE);
-	}
-
 	[Fact]
 	public void launchScrollsTheCraftSteersInsideTheScreenFiresAndSpendsSpecials () {
 		startStage(1, 1);

@@ -97,8 +97,7 @@ public class StoreTests : GameTest {
 	public void achievementsListTheBossKillAndTheDeath () {
 		string before = achievements();
 		startStage(1, 1);
-		Player player = Player.GetMyPlayer();
-		player.setState(player.dieState);
+		killCraft();
 		Enemy boss = GameObject.Find("bosscrushinator").GetComponent<Enemy>();
 		boss.setState(boss.dieState);
 		frames(3);
@@ -112,8 +111,7 @@ public class StoreTests : GameTest {
 	[Fact]
 	public void theFirstDeathSubmitsARatingTheRankingScreenShows () {
 		startStage(1, 1);
-		Player player = Player.GetMyPlayer();
-		player.setState(player.dieState);
+		killCraft();
 		frames(3);
 		Assert.Equal(1, GameUI.myRank);
 		Assert.Equal(0, GameUI.myRating);
@@ -163,8 +161,7 @@ public class StoreTests : GameTest {
 			run("press btnStage1");
 			run("press btnSelectStage");
 			Assert.True(runUntil(() => GameUI.state == GameUI.ST_GAME && Player.GetMyPlayer(), 200));
-			Player player = Player.GetMyPlayer();
-			player.setState(player.dieState);
+			killCraft();
 			Assert.True(runUntil(() => isShown("txtLarge"), 60));
 			Assert.Equal("ESPERANDO REANIMACIÓN", text("txtLarge"));
 		} finally {
@@ -233,8 +230,7 @@ public class StoreTests : GameTest {
 		// A player out of continues asks to buy one in the continue popup; the store answers unpaid.
 		startStage(1, 1);
 		GameUI.myContinue = 0;
-		Player player = Player.GetMyPlayer();
-		player.setState(player.dieState);
+		killCraft();
 		Assert.True(runUntil(() => isShown("popupContinue"), 100));
 		run("press btnContinue");
 		Assert.True(isShown("popupwhoops"));
