@@ -272,7 +272,7 @@ public partial class GameUI : MonoBehaviour
         else if (s == ST_STAGECLEAR)
         {
             Common.PlayForcedSound("stageclear");
-            myCoin += bossCoinCount;
+            dropBossCoins();
             if (unlockedStage[saveRecordID] < mapID + 1)
             {
                 unlockedStage[saveRecordID] = mapID + 1;
@@ -800,6 +800,28 @@ public partial class GameUI : MonoBehaviour
         return false;
     }
 
+    /// <summary>
+    /// The boss's coins burst from the camera target as coin pickups, largest first; the craft
+    /// gathers them while the stage clears.
+    /// </summary>
+    static void dropBossCoins()
+    {
+        int[] values = { 250, 100, 25, 10 };
+        int[] spawnIDs = { 7, 6, 5, 0 };
+        int left = bossCoinCount;
+        for (int i = 0; i < values.Length; i++)
+        {
+            // What is left under the smallest coin still drops one.
+            while (left >= values[i] || (i == values.Length - 1 && left > 0))
+            {
+                GameObject obj = MapManager.Inst(MapManager.GetInstance().spawnList[spawnIDs[i]], MapManager.targetCamPos, Quaternion.identity);
+                obj.transform.parent = MapManager.rootRoom.transform;
+                obj.GetComponent<Pickup>().setState(Pickup.ST_BOSSCOIN);
+                left -= values[i];
+            }
+        }
+    }
+
     static void showContinue()
     {
         Common.PlayForcedSound("gameover");
@@ -1132,6 +1154,7 @@ public partial class GameUI : MonoBehaviour
         PlayerPrefs.SetInt("qualityLevel", qualityLevel);
         PlayerPrefs.SetInt("hasSound", hasSound ? 1 : 0);
         PlayerPrefs.SetInt("hasMusic", hasMusic ? 1 : 0);
+        PlayerPrefs.SetString("language", LocalizationManager.CurrentLanguage);
         PlayerPrefs.SetString("myCountry", myCountry);
         PlayerPrefs.SetInt("regionID", regionID);
         PlayerPrefs.SetInt("playerCount", playerCount);
@@ -1177,6 +1200,11 @@ public partial class GameUI : MonoBehaviour
         qualityLevel = PlayerPrefs.GetInt("qualityLevel", 1);
         hasSound = PlayerPrefs.GetInt("hasSound", 1) == 1;
         hasMusic = PlayerPrefs.GetInt("hasMusic", 1) == 1;
+        string language = PlayerPrefs.GetString("language", string.Empty);
+        if (LocalizationManager.GetAllLanguages().Contains(language))
+        {
+            LocalizationManager.CurrentLanguage = language;
+        }
         myCountry = PlayerPrefs.GetString("myCountry", string.Empty);
         regionID = PlayerPrefs.GetInt("regionID", 0);
         playerCount = PlayerPrefs.GetInt("playerCount", 0);

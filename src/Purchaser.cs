@@ -57,7 +57,8 @@ public class Purchaser : MonoBehaviour
         }
         else
         {
-            ui.btnPurchaseContinueFail();
+            // Its button runs btnPurchaseContinueFail.
+            ui.transform.Find("popupFinish").gameObject.SetActive(true);
         }
     }
 

@@ -1,3 +1,4 @@
+using I2.Loc;
 using UnityEngine;
 using Xunit;
 
@@ -127,7 +128,7 @@ public class MenuTests : GameTest {
 	public void optionsSurviveARestart () {
 		run("press btnOptions");
 		Assert.Equal(GameUI.ST_OPTIONS, GameUI.state);
-		foreach (string b in new string[] { "btnSensitivity3", "btnLeft", "btnQuality0", "btnSFXoff", "btnMusicOff" }) {
+		foreach (string b in new string[] { "btnSensitivity3", "btnLeft", "btnQuality0", "btnSFXoff", "btnMusicOff", "btnLanuageRight" }) {
 			Assert.StartsWith("pressed", run("press " + b));
 		}
 		run("press btnBackOptions");
@@ -137,14 +138,20 @@ public class MenuTests : GameTest {
 		GameUI.sensitivity = GameUI.controlDirX = 1f;
 		GameUI.qualityLevel = 1;
 		GameUI.hasSound = GameUI.hasMusic = true;
-		restart();
-		run("press btnOptions");
-		Assert.Equal(GameUI.ST_OPTIONS, GameUI.state);
-		Assert.Equal(2f, GameUI.sensitivity);
-		Assert.Equal(-1f, GameUI.controlDirX);
-		Assert.Equal(0, GameUI.qualityLevel);
-		Assert.False(GameUI.hasSound);
-		Assert.False(GameUI.hasMusic);
+		LocalizationManager.CurrentLanguage = "English";
+		try {
+			restart();
+			run("press btnOptions");
+			Assert.Equal(GameUI.ST_OPTIONS, GameUI.state);
+			Assert.Equal(2f, GameUI.sensitivity);
+			Assert.Equal(-1f, GameUI.controlDirX);
+			Assert.Equal(0, GameUI.qualityLevel);
+			Assert.False(GameUI.hasSound);
+			Assert.False(GameUI.hasMusic);
+			Assert.Equal("Spanish", GameUI.objUI.transform.Find("txtLanguage").GetComponent<UnityEngine.UI.Text>().text);
+		} finally {
+			LocalizationManager.CurrentLanguage = "English";
+		}
 	}
 
 	[Fact]

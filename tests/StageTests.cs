@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +12,10 @@ public class StageTests : GameTest {
 
 	static Weapon[] specialsOfMine () {
 		return System.Array.FindAll(Object.FindObjectsOfType<Weapon>(), w => w.weaponType == Weapon.weaponHoming && w.objParent == craft());
+	}
+
+	static Pickup[] bossCoins () {
+		return System.Array.FindAll(Object.FindObjectsOfType<Pickup>(), p => p.state == Pickup.ST_BOSSCOIN);
 	}
 
 	static void releaseSpecial () {
@@ -157,17 +162,33 @@ public class StageTests : GameTest {
 		Assert.Single(GameUI.bossList);
 		run("run 90");
 		Assert.Equal(GameUI.ST_GAME, GameUI.state);
-		int coins = GameUI.myCoin;
 		Enemy boss = (Enemy)GameUI.bossList[0];
 		boss.hp = 1;
 		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGECLEAR, 300));
 		Assert.Equal(2, GameUI.unlockedStage[0]);
 		Assert.Equal(0, GameUI.checkPointID);
 		Assert.Equal("210", GameUI.objUI.transform.Find("uiStageClear/txtBossCoin").GetComponent<UnityEngine.UI.Text>().text);
+
+		// The boss's coins burst out as pickups, locked for 40 frames; the craft flies through them.
+		int coins = GameUI.myCoin;
+		frames(1);
+		Assert.Equal(210, bossCoins().Sum(c => int.Parse(c.name.Substring("itemcoin".Length))));
+		frames(30);
+		Assert.Equal(coins, GameUI.myCoin);
+		Assert.True(runUntil(() => {
+			Pickup[] left = bossCoins();
+			if (left.Length == 0) {
+				return true;
+			}
+			Vector3 d = left[0].transform.position - craft().pos;
+			Input.SetAxis("Horizontal", Mathf.Clamp(d.x, -1, 1));
+			Input.SetAxis("Vertical", Mathf.Clamp(d.y, -1, 1));
+			return false;
+		}, 200));
 		Assert.True(GameUI.myCoin >= coins + 210);
-		Assert.Equal(GameUI.myCoin, PlayerPrefs.GetInt("myCoin"));
 
 		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 300));
+		Assert.Equal(GameUI.myCoin, PlayerPrefs.GetInt("myCoin"));
 		Assert.False(GameUI.objUI.transform.Find("tsuistageselect/stages/btnStage2/lock").gameObject.activeSelf);
 	}
 

@@ -238,8 +238,11 @@ public class StoreTests : GameTest {
 		frames(2);
 		UICanvases ui = GameUI.objUI.GetComponent<UICanvases>();
 		Assert.False(ui.isBlockBtnContinueBuy);
-		Assert.False(isShown("popupwhoops"));
 		Assert.False(isShown("popupConnecting"));
+		Assert.True(isShown("popupFinish"));
+		run("press btnPurchaseContinueFail");
+		Assert.False(isShown("popupFinish"));
+		Assert.False(isShown("popupwhoops"));
 		Assert.Equal(0, GameUI.myContinue);
 		Assert.Equal("pressed btnDontContinue", run("press btnDontContinue"));
 		Assert.True(runUntil(() => GameUI.state == GameUI.ST_STAGESELECT, 5));
