@@ -67,7 +67,8 @@ public static class Screens {
 	}
 
 	static GameObject Title () {
-		GameObject root = Simple("uititle", "btnStart", "btnMulti", "btnOptions", "btnRankings", "btnTitleShop", "btnLogin", "btnNormal", "btnHard", "btnGamer");
+		GameObject root = Simple("uititle", "btnStart", "btnMulti", "btnOptions", "btnRankings", "btnTitleShop", "btnLogin", "btnNormal", "btnHard", "btnGamer",
+			"btnMoreGame", "btnGoogleDownload", "btnIOSDownload");
 		Texts(root, "txtCoin", "txtDifficulty");
 		return root;
 	}
@@ -128,7 +129,7 @@ public static class Screens {
 	}
 
 	static GameObject GameScreen () {
-		GameObject root = Simple("uigame", "btnPause");
+		GameObject root = Simple("uigame", "btnPause", "btnBackMulti");
 		Texts(root, "txtCoin", "txtAmmo", "txtContinue", "txtPower", "txtDistance");
 		Placeholder.Text(root, "txtLarge").gameObject.SetActive(false);
 		Popup(root, "popupContinue", new string[] { "txtContinueCount" },

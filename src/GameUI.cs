@@ -374,7 +374,12 @@ public partial class GameUI : MonoBehaviour
         {
             endGame();
             isMulti = true;
-            if (PhotonNetwork.inRoom)
+            if (PhotonNetwork.connectionStateDetailed == ClientState.Disconnecting)
+            {
+                // Left the game for the lobby: it reconnects once the disconnect has settled.
+                setState(ST_LEAVEGAMEMULTI);
+            }
+            else if (PhotonNetwork.inRoom)
             {
                 // Back from a stage inside the room: wait here for the master's next map.
                 setText("uiLobby/txtStatus", "Waiting for the host...");

@@ -153,6 +153,14 @@ public class MultiplayerTests : GameTest {
 		Assert.Equal(GameObj.S_FLYTO, ann.state);
 		Assert.Contains(PhotonCloud.sent, s => s.method == "rpcAction" && (string)s.args[0] == "p1");
 		Assert.True(flatDistance(ann.transform.position, target) < before / 2);
+
+		// Back to the lobby: the disconnect settles, the lobby connects afresh and lists the rooms.
+		run("press btnBackMulti");
+		Assert.True(runUntil(() => GameUI.state == GameUI.ST_LOBBY && status() == "JoinedLobby", 100));
+		Assert.False(PhotonNetwork.inRoom);
+		run("other room bob stage2 2");
+		frames(2);
+		Assert.Contains("bob Stage 1-2 2p", run("rooms"));
 	}
 
 	[Fact]
