@@ -28,12 +28,6 @@ public class Common : MonoBehaviour {
 		music = sources[sources.Length - 1];
 	}
 
-	void Start () {
-		if (GameUI.hasMusic) {
-			music.Play();
-		}
-	}
-
 	void FixedUpdate () {
 		frameCount++;
 	}

@@ -474,7 +474,6 @@ public partial class GameUI : MonoBehaviour
 
         MapManager.GetInstance().spawnMap();
         myAmmo = getAmmo(myCharID);
-        playerList = new ArrayList();
         if (isMulti)
         {
             ArrayList seats = PhotonMenu.getInstance().playerList;
@@ -488,8 +487,7 @@ public partial class GameUI : MonoBehaviour
                 }
                 else
                 {
-                    GameObj other = MapManager.spawnPlayer(id, p.name, 0, 0, string.Empty, 0);
-                    playerList.Add(other);
+                    MapManager.spawnPlayer(id, p.name, 0, 0, string.Empty, 0);
                 }
             }
             sendSpawnFrame = 361;
@@ -504,14 +502,9 @@ public partial class GameUI : MonoBehaviour
         }
     }
 
-    static GameObj spawnMyPlayer()
+    static void spawnMyPlayer()
     {
-        GameObj p = MapManager.spawnPlayer(Common.getMyPlayerID(), PhotonNetwork.playerName, mySkinID, myRank, myCountry, myRating);
-        if (!playerList.Contains(p))
-        {
-            playerList.Add(p);
-        }
-        return p;
+        MapManager.spawnPlayer(Common.getMyPlayerID(), PhotonNetwork.playerName, mySkinID, myRank, myCountry, myRating);
     }
 
     /// <summary>
@@ -522,7 +515,6 @@ public partial class GameUI : MonoBehaviour
         string id = Common.getMyPlayerID();
         MapManager.removeObject(id);
         MapManager.objectMap.Remove(id);
-        playerList.Clear();
         spawnMyPlayer();
         myAmmo = getAmmo(myCharID);
         deadFrame = 0;
@@ -663,10 +655,6 @@ public partial class GameUI : MonoBehaviour
                     // The master chooses the map on the stage select screen.
                     PhotonMenu.getInstance().setMapName("choosing");
                     setState(ST_STAGESELECT);
-                }
-                else if (map == "choosing")
-                {
-                    startedMap = string.Empty;
                 }
                 else if (isRealMap(map) && map != startedMap)
                 {

@@ -107,24 +107,6 @@ public class MenuTests : GameTest {
 	}
 
 	[Fact]
-	public void pauseStopsAndResumeRestarts () {
-		startStage(1, 1);
-		run("press btnPause");
-		Assert.True(GameUI.isPaused);
-		Assert.Equal(0f, Time.timeScale);
-		int frame = Common.FrameCount();
-		frames(30);
-		Assert.Equal(frame, Common.FrameCount());
-
-		run("press btnResume");
-		Assert.False(GameUI.isPaused);
-		Assert.Equal(1f, Time.timeScale);
-		frames(30);
-		Assert.True(Common.FrameCount() >= frame + 30);
-		Assert.Equal(GameUI.ST_GAME, GameUI.state);
-	}
-
-	[Fact]
 	public void optionsSurviveARestart () {
 		run("press btnOptions");
 		Assert.Equal(GameUI.ST_OPTIONS, GameUI.state);

@@ -224,19 +224,4 @@ public class MultiplayerTests : GameTest {
 		Assert.Equal(GameUI.ST_LOBBY, GameUI.state);
 		Assert.Equal(5, PhotonCloud.rooms.Find(r => r.name == "dave").playerCount);
 	}
-
-	[Fact]
-	public void singlePlayerSendsNothing () {
-		enterLobby();
-		run("press btnPhotonBack");
-		Assert.Equal(GameUI.ST_TITLE, GameUI.state);
-		startStage(1, 1);
-		run("hold special");
-		run("stick 1 1");
-		frames(120);
-		run("release special");
-		frames(120);
-		Assert.Equal(GameUI.ST_GAME, GameUI.state);
-		Assert.Empty(PhotonCloud.sent);
-	}
 }

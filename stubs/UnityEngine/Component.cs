@@ -66,7 +66,7 @@ namespace UnityEngine {
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine) {
-			Coroutine c = new Coroutine(routine, Time.frameCount);
+			Coroutine c = new Coroutine(routine);
 			coroutines.Add(c);
 			Engine.StepCoroutine(this, c);
 			return c;
@@ -99,9 +99,8 @@ namespace UnityEngine {
 		internal int frame;
 		internal bool done;
 
-		internal Coroutine(IEnumerator routine, int frame) {
+		internal Coroutine(IEnumerator routine) {
 			this.routine = routine;
-			this.frame = frame;
 		}
 	}
 }

@@ -36,7 +36,6 @@ namespace UnityEngine {
 				if (Live(b) && b.started) Send(b, "LateUpdate");
 			}
 			FlushDestroys();
-			Time.frameCount++;
 		}
 
 		// Destroys every object at once without calling scripts; registered resources stay.
@@ -53,7 +52,6 @@ namespace UnityEngine {
 			Physics.Reset();
 			Input.Clear();
 			Time.timeScale = 1;
-			Time.frameCount = 0;
 		}
 
 		public static void SendMessageToAll(string method, params object[] args) {
@@ -253,7 +251,6 @@ namespace UnityEngine {
 
 	public static class Time {
 		public static float timeScale = 1;
-		public static int frameCount;
 		public static float fixedDeltaTime = 1f / 60;
 	}
 }

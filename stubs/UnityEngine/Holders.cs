@@ -51,14 +51,6 @@ namespace UnityEngine {
 		// Set once the renderer has its own copies of the shared materials.
 		[NonSerialized] bool ownMaterials;
 
-		public Material sharedMaterial {
-			get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
-			set {
-				if (sharedMaterials.Length == 0) sharedMaterials = new Material[1];
-				sharedMaterials[0] = value;
-			}
-		}
-
 		public Material[] materials {
 			get {
 				if (!ownMaterials) {
@@ -71,7 +63,6 @@ namespace UnityEngine {
 				}
 				return (Material[])sharedMaterials.Clone();
 			}
-			set { sharedMaterials = (Material[])value.Clone(); }
 		}
 
 		public Material material {
@@ -79,12 +70,10 @@ namespace UnityEngine {
 				Material[] m = materials;
 				return m.Length > 0 ? m[0] : null;
 			}
-			set { sharedMaterial = value; }
 		}
 
-		// A unit mesh under the object's transform.
 		public Bounds bounds {
-			get { return new Bounds(transform.position, Collider.Abs(transform.lossyScale)); }
+			get { return new Bounds(); }
 		}
 	}
 
@@ -105,17 +94,13 @@ namespace UnityEngine {
 	public class AnimationState {
 		public string name;
 		public float length = 1;
-		public float speed = 1;
-		public float time;
 
 		public float normalizedSpeed {
-			get { return length > 0 ? speed / length : 0; }
-			set { speed = value * length; }
+			set { }
 		}
 
 		public float normalizedTime {
-			get { return length > 0 ? time / length : 0; }
-			set { time = value * length; }
+			set { }
 		}
 	}
 
@@ -134,9 +119,7 @@ namespace UnityEngine {
 
 		public bool Play(string name) {
 			AnimationState s = this[name];
-			if (s == null) return false;
-			s.time = 0;
-			return true;
+			return s != null;
 		}
 
 		public void Stop() {
@@ -144,10 +127,7 @@ namespace UnityEngine {
 	}
 
 	public class Animator : Behaviour {
-		string stateName;
-
 		public void Play(string stateName, int layer, float normalizedTime) {
-			this.stateName = stateName;
 		}
 	}
 
@@ -170,16 +150,12 @@ namespace UnityEngine {
 		}
 
 		public void PlayOneShot(AudioClip clip) {
-			PlayOneShot(clip, 1);
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale) {
 		}
 	}
 
 	public static class Screen {
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
+		public static int width { get; } = 1280;
+		public static int height { get; } = 720;
 	}
 
 	public static class QualitySettings {

@@ -152,9 +152,6 @@ namespace UnityEngine {
 				}
 				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
 			}
-			set {
-				this = Euler(value);
-			}
 		}
 
 		static float Wrap(float a) {
@@ -266,8 +263,6 @@ namespace UnityEngine {
 	}
 
 	public struct Bounds {
-		public Bounds(Vector3 center, Vector3 size) {
-		}
 	}
 
 	public struct Ray {
@@ -278,7 +273,7 @@ namespace UnityEngine {
 			d = Vector3.Normalize(direction);
 		}
 
-		public Vector3 origin { get { return o; } set { o = value; } }
-		public Vector3 direction { get { return d; } set { d = Vector3.Normalize(value); } }
+		public Vector3 origin { get { return o; } }
+		public Vector3 direction { get { return d; } }
 	}
 }

@@ -10,7 +10,6 @@ namespace UnityEngine {
 		public bool isKinematic;
 		public bool freezeRotation;
 		public float drag;
-		public float angularDrag = 0.05f;
 		[NonSerialized] internal bool hasMove;
 		[NonSerialized] internal Vector3 movePos;
 
@@ -84,13 +83,8 @@ namespace UnityEngine {
 	}
 
 	public class CharacterController : Collider {
-		public Vector3 center;
-		public float radius = 0.5f;
-		public float height = 2;
-
 		// Moves one axis at a time and stops short of solid colliders, so it slides along walls.
-		public CollisionFlags Move(Vector3 motion) {
-			CollisionFlags flags = CollisionFlags.None;
+		public void Move(Vector3 motion) {
 			Collider[] mine = new Collider[] { this };
 			for (int axis = 0; axis < 3; axis++) {
 				float d = axis == 0 ? motion.x : (axis == 1 ? motion.y : motion.z);
@@ -100,23 +94,15 @@ namespace UnityEngine {
 				RaycastHit hit;
 				if (Physics.Sweep(mine, c => c.go == go, false, dir, out hit, move)) {
 					move = Math.Max(0, hit.distance - 0.001f);
-					flags |= axis != 1 ? CollisionFlags.Sides : (d < 0 ? CollisionFlags.Below : CollisionFlags.Above);
 				}
 				transform.position += dir * move;
 			}
-			return flags;
 		}
 
+		// Unity's default capsule: radius 0.5, height 2, centred on the object.
 		internal override Shape GetShape() {
-			return BoxShape(center, new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2));
+			return BoxShape(Vector3.zero, new Vector3(1, 2, 1));
 		}
-	}
-
-	public enum CollisionFlags {
-		None = 0,
-		Sides = 1,
-		Above = 2,
-		Below = 4
 	}
 
 	internal struct Shape {
@@ -280,7 +266,8 @@ namespace UnityEngine {
 				if (!rb.isKinematic && !rb.freezeRotation && rb.angularVelocity.sqrMagnitude > 0) {
 					float w = rb.angularVelocity.magnitude;
 					rb.transform.rotation = Quaternion.AngleAxis(w * dt * Mathf.Rad2Deg, rb.angularVelocity) * rb.transform.rotation;
-					rb.angularVelocity *= Math.Max(0, 1 - rb.angularDrag * dt);
+					// Unity's default angular drag, 0.05.
+					rb.angularVelocity *= Math.Max(0, 1 - 0.05f * dt);
 				}
 			}
 			List<Collider> live = new List<Collider>();

@@ -32,7 +32,6 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler = new DownloadHandler();
         public bool isError { get; private set; }
         public string error { get; private set; }
-        public long responseCode { get; private set; }
 
         public static UnityWebRequest Get(string uri)
         {
@@ -61,11 +60,10 @@ namespace UnityEngine.Networking
                 using (HttpClient client = new HttpClient(handler))
                 using (HttpResponseMessage response = await client.GetAsync(url))
                 {
-                    responseCode = (long)response.StatusCode;
                     downloadHandler.text = await response.Content.ReadAsStringAsync();
                     if (!response.IsSuccessStatusCode)
                     {
-                        error = "HTTP " + responseCode + " " + response.ReasonPhrase;
+                        error = "HTTP " + (int)response.StatusCode + " " + response.ReasonPhrase;
                         isError = true;
                     }
                 }

@@ -35,22 +35,14 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        [SerializeField]
-        private Sprite m_Sprite;
-        [NonSerialized]
-        private Sprite m_OverrideSprite;
-
         public Sprite sprite
         {
-            get { return m_Sprite; }
-            set { m_Sprite = value; }
+            set { }
         }
 
-        // Reads back the sprite shown: the override, else the sprite.
         public Sprite overrideSprite
         {
-            get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; }
-            set { m_OverrideSprite = value; }
+            set { }
         }
     }
 
@@ -88,7 +80,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick; }
-            set { m_OnClick = value; }
         }
     }
 
