@@ -53,9 +53,9 @@ public class EndingCamera : MonoBehaviour {
 
         // Alternates up and down every two frames, giving the ship a shake.
         if ((stateFrame % 4) < 2) {
-            objShip.transform.position = Vector3.up * Common.Rnd(0.2f);
+            objShip.transform.localPosition = Vector3.up * Common.Rnd(0.2f);
         } else {
-            objShip.transform.position = Vector3.down * Common.Rnd(0.2f);
+            objShip.transform.localPosition = Vector3.down * Common.Rnd(0.2f);
         }
 
         Vector3 vec = MapManager.targetCamPos;

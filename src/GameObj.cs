@@ -209,10 +209,11 @@ public class GameObj : MonoBehaviour {
 	
 	public void initFlash(){
 		render = GetComponentsInChildren<MeshRenderer>();	
-        colorList = new Color[render.Length];
+        int colorCount = 0;
+        for (int r = 0; r < render.Length; r++) colorCount += render[r].materials.Length;
+        colorList = new Color[colorCount];
         int colorIdx = 0;
-        // colorList is sized by renderer count, not material count, so with several materials per
-        // renderer only the first colours fit; the bound check stops an overflow.
+        // One saved colour for each material of each renderer, in the order updateFlash restores them.
         for (int r = 0; r < render.Length; r++){
 			for (int m = 0; m < render[r].materials.Length; m++){
 		        if (colorIdx < colorList.Length){

@@ -44,10 +44,6 @@ public class Pickup : GameObj {
         if (name.StartsWith("itemcoin")) {
             isRecyclable = true;
      
-            // This first scale is applied even when camBound is null, so coins rely on camBound
-            // being set; with the second multiply the coin scale ends up as camBound's y scale
-            // squared.
-            transform.localScale *= GameUI.camBound.transform.localScale.y;
             objectID = "coin";
             if (GameUI.camBound!=null) {
                 transform.localScale *= GameUI.camBound.transform.localScale.y;

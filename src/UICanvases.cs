@@ -168,7 +168,6 @@ public class UICanvases : MonoBehaviour
         transform.Find("btnSensitivity1").GetComponent<Image>().sprite = Resources.Load("btnbeige", typeof(Sprite)) as Sprite;
         transform.Find("btnSensitivity2").GetComponent<Image>().sprite = Resources.Load("btnyellowsquare", typeof(Sprite)) as Sprite;
         transform.Find("btnSensitivity3").GetComponent<Image>().sprite = Resources.Load("btnbeige", typeof(Sprite)) as Sprite;
-        Common.PlayForcedSound("click");
         GameUI.sensitivity = 1.5f;
     }
 
@@ -181,7 +180,6 @@ public class UICanvases : MonoBehaviour
         transform.Find("btnSensitivity1").GetComponent<Image>().sprite = Resources.Load("btnbeige", typeof(Sprite)) as Sprite;
         transform.Find("btnSensitivity2").GetComponent<Image>().sprite = Resources.Load("btnbeige", typeof(Sprite)) as Sprite;
         transform.Find("btnSensitivity3").GetComponent<Image>().sprite = Resources.Load("btnyellowsquare", typeof(Sprite)) as Sprite;
-        Common.PlayForcedSound("click");
         GameUI.sensitivity = 2f;
     }
 
@@ -771,6 +769,7 @@ public class UICanvases : MonoBehaviour
                 GameUI.saveRecord();
             }
         }
+        request.Dispose();
     }
 
     public void btnBackStageSelect()

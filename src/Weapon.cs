@@ -594,7 +594,7 @@ public class Weapon: GameObj {
 			// round. That is 8 lasers over 157.5 degrees, then the bomb is removed at frame 105.
 			if (stateFrame >= 90) {
 				if (stateFrame % 2 == 0) {
-					float angle = (stateFrame-90) * 22.5f;
+					float angle = (stateFrame-90) / 2 * 22.5f;
 					GameObj wpn = MapManager.spawnWeapon(this, pos, weaponLaserPink);
 					wpn.transform.eulerAngles = wpn.euler = new Vector3(angle, 90, 0);
 					// The laser's angle is stored in radians to match its euler.
@@ -1862,7 +1862,7 @@ public class Weapon: GameObj {
 				// trailList holds 20 of the owner's past positions relative to the camera, so the
 				// trail scrolls with the screen. It is only pushed forward after the owner moves
 				// more than 0.3 from the newest point.
-				if (trailList.Count < 1) for (int i = 0; i < 20; i++) trailList.Add((targetObj.pos- MapManager.targetCamPos) * -4);
+				if (trailList.Count < 1) for (int i = 0; i < 20; i++) trailList.Add(targetObj.pos - MapManager.targetCamPos);
 				Vector3 dest = (Vector3)trailList[19] + MapManager.targetCamPos;
 				if (Common.getDist3(targetObj.pos, dest) > 0.3f) {
 					trailList.Add(targetObj.pos - MapManager.targetCamPos);
@@ -2124,11 +2124,13 @@ public class Weapon: GameObj {
 		vel.y = -1f; // slowly falling...
 		if (stateFrame % 120 == 1) {
 			targetObj = MapManager.getClosestEnemy(this);
-			GameObject objTurret = transform.Find("turret").gameObject;
-			float dir = Mathf.Atan2(targetObj.pos.x - pos.x, targetObj.pos.z - pos.z);
-			float dirBlock = 45f / 180 * Mathf.PI;
-			dir = Mathf.RoundToInt(dir / dirBlock) * dirBlock;
-			objTurret.transform.eulerAngles = new Vector3(0, dir * 180/Mathf.PI, 0);
+			if (targetObj != null) {
+				GameObject objTurret = transform.Find("turret").gameObject;
+				float dir = Mathf.Atan2(targetObj.pos.x - pos.x, targetObj.pos.z - pos.z);
+				float dirBlock = 45f / 180 * Mathf.PI;
+				dir = Mathf.RoundToInt(dir / dirBlock) * dirBlock;
+				objTurret.transform.eulerAngles = new Vector3(0, dir * 180/Mathf.PI, 0);
+			}
 		}
 		if (stateFrame % 120 == 15 || stateFrame % 120 == 25) {
 			GameObject objTurret = transform.Find("turret").gameObject;

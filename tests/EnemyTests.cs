@@ -53,6 +53,8 @@ public class EnemyTests : GameTest {
 
 	[Fact]
 	public void enemyFliesItsRailTurnsAndShootsTheCraft () {
+		// The craft's model has two materials: the hurt flash gives each its own colour back.
+		MapManager.GetInstance().charList[0].transform.Find("model").GetComponent<MeshRenderer>().sharedMaterials = new Material[] { new Material { color = Color.red }, new Material { color = Color.green } };
 		startStage(1, 1);
 		// The craft flies high, so the plane must turn up to face it.
 		run("stick 0 1");
@@ -76,6 +78,11 @@ public class EnemyTests : GameTest {
 		Player craft = Player.GetMyPlayer();
 		Assert.True(runUntil(() => shooting() && craft.hp < 100, 300));
 		Assert.Equal(100 - craft.hp, GameUI.damageTaken);
+		Assert.True(craft.flashFrame > 0);
+		Assert.True(runUntil(() => craft.flashFrame <= 0, 300));
+		Material[] materials = craft.transform.Find("model").GetComponent<MeshRenderer>().materials;
+		Assert.Equal(Color.red, materials[0].color);
+		Assert.Equal(Color.green, materials[1].color);
 	}
 
 	[Fact]

@@ -150,6 +150,9 @@ public class MenuTests : GameTest {
 		Assert.Equal(GameUI.ST_END, GameUI.state);
 		Assert.True(runUntil(() => EndingCamera.strDialog[2].Contains("HARD MODE"), 1600));
 		Assert.True(GameUI.stateFrame > 1440);
+		// The ship shakes where it sits in the scrolling camera rig.
+		Transform ship = Object.FindObjectsOfType<EndingCamera>()[0].objShip.transform;
+		Assert.InRange(Vector3.Distance(ship.position, ship.parent.position), 0, 0.2f);
 		frames(400);
 		Assert.StartsWith("ANGELICA: NOOO", EndingCamera.strDialog[0]);
 		Assert.StartsWith("You unlocked HARD MODE", EndingCamera.strDialog[2]);

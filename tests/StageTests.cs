@@ -98,11 +98,19 @@ public class StageTests : GameTest {
 		Assert.True(powerUp == null);
 		Assert.Null(craft().objPet[0]);
 
+		// The trail pet starts its trail where its owner is.
+		GameUI.myPetID[0] = 6;
 		spawnOnCraft(3);
 		Assert.Equal(2, GameUI.powerLv);
 		Assert.NotNull(craft().objPet[0]);
 		Assert.Same(craft(), craft().objPet[0].GetComponent<Weapon>().targetObj);
 		Assert.Null(craft().objPet[1]);
+		run("run 2");
+		Assert.InRange(Vector3.Distance(craft().objPet[0].transform.position, craft().transform.position), 0, 1);
+
+		// A coin takes the camera bound's scale once.
+		GameUI.camBound.transform.localScale = new Vector3(1, 2, 1);
+		Assert.Equal(Vector3.one * 2, spawnOnCraft(0).GetComponent<Pickup>().startScale);
 	}
 
 	// At power level 5 the second pet joins, and later power-ups pay 50 coins instead.

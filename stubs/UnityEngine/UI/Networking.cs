@@ -26,7 +26,7 @@ namespace UnityEngine.Networking
         }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public string url;
         public DownloadHandler downloadHandler = new DownloadHandler();
@@ -43,6 +43,11 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation Send()
         {
             return new UnityWebRequestAsyncOperation(Task.Run(Run));
+        }
+
+        // The client and its response are released when the request ends; nothing else is held.
+        public void Dispose()
+        {
         }
 
         private async Task Run()
