@@ -216,9 +216,7 @@ public class GameObj : MonoBehaviour {
         // One saved colour for each material of each renderer, in the order updateFlash restores them.
         for (int r = 0; r < render.Length; r++){
 			for (int m = 0; m < render[r].materials.Length; m++){
-		        if (colorIdx < colorList.Length){
-					colorList[colorIdx++] = render[r].materials[m].color;
-        		}
+				colorList[colorIdx++] = render[r].materials[m].color;
 			}
         }
 	}
