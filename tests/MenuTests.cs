@@ -2,7 +2,7 @@ using I2.Loc;
 using UnityEngine;
 using Xunit;
 
-// The menus of issue 3, driven through the host's typed commands and the frame step.
+// The menus, driven through the host's typed commands and the frame step.
 public class MenuTests : GameTest {
 	static bool popupShown (string name) {
 		return GameUI.objOverlay && GameUI.objOverlay.activeInHierarchy && GameUI.objOverlay.name == name;

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 3, inside a stage: scroll, steering, fire and special, pickups, the crate, the checkpoint,
+// Inside a stage: scroll, steering, fire and special, pickups, the crate, the checkpoint,
 // the clear, death and continues. Stage 1-1 scrolls 8 units a second through bounds at x 0/80/160/240.
 public class StageTests : GameTest {
 
