@@ -42,18 +42,18 @@ public class Corpse : MonoBehaviour {
 				list = GetComponents<Rigidbody>();
 			}
 			for( int i = 0; i < list.Length; i++ ){
-				Vector3 rndVel = vel;
+				Vector3 pieceVel = vel;
 				if( this.rndVel > 0.0f ){
 					// Each axis gets an offset in [-rndVel, +rndVel), so the default 5 spreads
 					// each piece by up to 5 either way.
-					rndVel.x += -this.rndVel + Common.Rnd( this.rndVel*2.0f );
-					rndVel.y += -this.rndVel + Common.Rnd( this.rndVel*2.0f );
-					rndVel.z += -this.rndVel + Common.Rnd( this.rndVel*2.0f );
+					pieceVel.x += -this.rndVel + Common.Rnd( this.rndVel*2.0f );
+					pieceVel.y += -this.rndVel + Common.Rnd( this.rndVel*2.0f );
+					pieceVel.z += -this.rndVel + Common.Rnd( this.rndVel*2.0f );
 				}
 				if( torque > 0.0f ){
-					list[i].AddTorque( rndVel * torque );
+					list[i].AddTorque( pieceVel * torque );
 				}
-				list[i].velocity = rndVel;
+				list[i].velocity = pieceVel;
 				list[i].useGravity = false;
 				list[i].drag = 0.1f;
 			}

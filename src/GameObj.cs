@@ -143,7 +143,7 @@ public class GameObj : MonoBehaviour {
 		return false;
 	}
 	public bool isGrounded(){
-		Vector3 oldPos = transform.position;
+		Vector3 savedPos = transform.position;
         // Lift the body 0.98 up and sweep 1 unit down, so the sweep ends 0.02 below the start; a
         // plain downward sweep from the feet would start in contact and miss the ground. The
         // position is put back before returning.
@@ -151,19 +151,19 @@ public class GameObj : MonoBehaviour {
         RaycastHit r;
         r = new RaycastHit();
         bool b = rigidbody.SweepTest(Vector3.down, out r, 1f);
-		transform.position = oldPos;
+		transform.position = savedPos;
 		return b;
 	}
 	public bool isBlocked(Vector3 newPos){
 		Vector3 dir = Vector3.Normalize(newPos - transform.position);
-		Vector3 oldPos = transform.position;
+		Vector3 savedPos = transform.position;
 		// Back off 0.1 against the move direction and sweep 0.12, so the probe reaches 0.02 past
 		// the current position and still catches a wall already being touched.
 		transform.position -= dir * 0.1f;
 		RaycastHit r;
 		r = new RaycastHit();
 		bool b = rigidbody.SweepTest(dir, out r, 0.12f);
-		transform.position = oldPos;
+		transform.position = savedPos;
 		return b;
 	}
     public bool canSeeChar(Vector3 targetPos){
@@ -240,8 +240,8 @@ public class GameObj : MonoBehaviour {
 
 			rigidbody.freezeRotation = false;
 			
-			Vector3 newPos = Vector3.Normalize(pos - hurtPos);
-			rigidbody.velocity = newPos * 10.0f + dir * 10.0f;
+			Vector3 knockDir = Vector3.Normalize(pos - hurtPos);
+			rigidbody.velocity = knockDir * 10.0f + dir * 10.0f;
 			rigidbody.AddTorque(rigidbody.velocity * 1000.0f);
 			transform.LookAt(Vector3.zero, dir);
 			transform.LookAt(transform.position + transform.up, -transform.forward);
@@ -261,8 +261,8 @@ public class GameObj : MonoBehaviour {
 			// the death.
 			lockStateFrame = Common.FrameCount()+300;
 			rigidbody.freezeRotation = false;
-			Vector3 newPos = Vector3.Normalize(pos - hurtPos);
-			rigidbody.velocity = newPos * 12.0f + Vector3.up * 5.0f;
+			Vector3 knockDir = Vector3.Normalize(pos - hurtPos);
+			rigidbody.velocity = knockDir * 12.0f + Vector3.up * 5.0f;
 			rigidbody.AddTorque(Vector3.forward * 5000.0f);
 			
 			Transform tr = transform.Find("areaprone");

@@ -205,9 +205,9 @@ public class PhotonMenu : MonoBehaviour
         {
             PhotonPlayer player = (PhotonPlayer)playerList[i];
 
-            string n = "p" + player.ID;
+            string playerID = "p" + player.ID;
 
-            if (n == objectID)
+            if (playerID == objectID)
             {
                 return i;
             }
@@ -327,7 +327,7 @@ public class PhotonMenu : MonoBehaviour
             {
                 // Unboxing cast: gameMode must be stored as an int.
                 int gameMode = (int)r.customProperties["gameMode"];
-                int pc = r.playerCount;
+                int playerCount = r.playerCount;
                 string name = r.name;
                 if (name.Length > 12)
                 {
@@ -335,7 +335,7 @@ public class PhotonMenu : MonoBehaviour
                 }
                 string btnName = name + " " + GameUI.getMapName((string)r.customProperties["map"]) + " " + r.playerCount + "p";
                 // Five or more players show as full, matching the limit in joinRoom.
-                if (pc >= 5)
+                if (playerCount >= 5)
                 {
                     btnName = name + " " + GameUI.getMapName((string)r.customProperties["map"]) + " full";
                 }
@@ -470,30 +470,30 @@ public class PhotonMenu : MonoBehaviour
     /// </summary>
     private void sortPlayerList()
     {
-        ArrayList nl = new ArrayList();
+        ArrayList sortedList = new ArrayList();
 
         int c = playerList.Count;
         for (int j = 0; j < c; j++)
         {
-            int max = 99999;
-            int maxIndex = -1;
+            int minID = 99999;
+            int minIndex = -1;
             for (int i = 0; i < playerList.Count; i++)
             {
                 PhotonPlayer pl = (PhotonPlayer)playerList[i];
-                if (pl.ID < max)
+                if (pl.ID < minID)
                 {
-                    max = pl.ID;
-                    maxIndex = i;
+                    minID = pl.ID;
+                    minIndex = i;
                 }
             }
-            if (maxIndex >= 0)
+            if (minIndex >= 0)
             {
-                PhotonPlayer pl = (PhotonPlayer)playerList[maxIndex];
-                nl.Add(pl);
-                playerList.RemoveAt(maxIndex);
+                PhotonPlayer pl = (PhotonPlayer)playerList[minIndex];
+                sortedList.Add(pl);
+                playerList.RemoveAt(minIndex);
             }
         }
-        playerList = nl;
+        playerList = sortedList;
     }
 
     //Callback function after entering the room
@@ -546,22 +546,22 @@ public class PhotonMenu : MonoBehaviour
         enabled = false;
     }
 
-    public void OnPhotonPlayerDisconnected(PhotonPlayer newPlayer)
+    public void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
     {
-        string n = "p" + newPlayer.ID;
-        print("playerLeft " + n + " " + newPlayer.name);
+        string playerID = "p" + otherPlayer.ID;
+        print("playerLeft " + playerID + " " + otherPlayer.name);
 
         for (int i = 0; i < playerList.Count; i++)
         {
             PhotonPlayer pl = (PhotonPlayer)playerList[i];
             // IDs are unique in a room, so at most one entry matches.
-            if (pl.ID == newPlayer.ID)
+            if (pl.ID == otherPlayer.ID)
             {
                 playerList.RemoveAt(i);
             }
         }
 
-        MapManager.removeObject(n);
+        MapManager.removeObject(playerID);
     }
 
     public void OnPhotonPlayerConnected(PhotonPlayer newPlayer)

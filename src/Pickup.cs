@@ -78,9 +78,9 @@ public class Pickup : GameObj {
         // grace.
         if (Common.getMyPlayerID()==targetID) {
             GameUI.objUI.transform.Find("txtLarge").gameObject.SetActive(false);
-            GameObj rv = MapManager.spawnPlayer(Common.getMyPlayerID(), PhotonNetwork.playerName, GameUI.mySkinID, GameUI.myRank, GameUI.myCountry, GameUI.myRating);
-            rv.transform.position = rv.pos = MapManager.targetCamPos;
-            rv.invFrame = Common.FrameCount() + 60;
+            GameObj newPlayer = MapManager.spawnPlayer(Common.getMyPlayerID(), PhotonNetwork.playerName, GameUI.mySkinID, GameUI.myRank, GameUI.myCountry, GameUI.myRating);
+            newPlayer.transform.position = newPlayer.pos = MapManager.targetCamPos;
+            newPlayer.invFrame = Common.FrameCount() + 60;
             GameUI.sendSpawnFrame = 361;
         }
     }
@@ -98,8 +98,8 @@ public class Pickup : GameObj {
         if (state == ST_CLEAR)
         {
             Common.PlayForcedSound("pickupexplosion");
-            GameObject rr = (GameObject)Instantiate(MapManager.GetInstance().weaponList[25], transform.position, Quaternion.identity);
-            rr.transform.parent = MapManager.rootRoom.transform;
+            GameObject objClear = (GameObject)Instantiate(MapManager.GetInstance().weaponList[25], transform.position, Quaternion.identity);
+            objClear.transform.parent = MapManager.rootRoom.transform;
             MapManager.removeObject(this);
         }
         else 

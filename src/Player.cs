@@ -69,11 +69,11 @@ using UnityEngine;
 
 	        ((TextMesh)objHPBar.transform.Find("txtname").GetComponent<TextMesh>()).color = GameUI.colors[colorID];
 	        objHPBar.transform.Find("fill").GetComponentInChildren<SpriteRenderer>().color = GameUI.colors[colorID];
-            Sprite tr = null;
+            Sprite flagSprite = null;
             // Loads the flag sprite for country. When no sprite exists for that code, a fallback
             // badge is shown at 70% scale.
-            objHPBar.transform.Find("flag").GetComponent<SpriteRenderer>().sprite = tr = Resources.Load("flags/" + country + "_2x", typeof(Sprite)) as Sprite;
-            if (tr == null) {
+            objHPBar.transform.Find("flag").GetComponent<SpriteRenderer>().sprite = flagSprite = Resources.Load("flags/" + country + "_2x", typeof(Sprite)) as Sprite;
+            if (flagSprite == null) {
                 objHPBar.transform.Find("flag").GetComponent<SpriteRenderer>().sprite = Resources.Load("flags/ts2badge_2x", typeof (Sprite)) as Sprite;
                 objHPBar.transform.Find("flag").localScale *= 0.7f;
             }
@@ -528,8 +528,8 @@ using UnityEngine;
 		        if (charID == 3) {
 		            // Crawler bursts last 3 + 3 * weaponLV frames of every 70, a pair every 3
 		            // frames. At level 2 that is 9 frames, so 3 pairs.
-		            float maxManagerFrame = (3.0f + weaponLV*3f);
-		            if ((stateFrame%(70.0f)) < maxManagerFrame && (stateFrame%3) == 0) {
+		            float burstFrame = (3.0f + weaponLV*3f);
+		            if ((stateFrame%(70.0f)) < burstFrame && (stateFrame%3) == 0) {
 		                    GameObj p = MapManager.spawnWeapon(this, pos + MapManager.scrollVel + Vector3.up, Weapon.weaponCrawler);
 		                    // Crawler size grows by 10% per weapon level above 2; levels below 2
 		                    // shrink it.
@@ -548,16 +548,16 @@ using UnityEngine;
 		            if ((stateFrame%60) < 25) {
 		                // The two rear shots take adjacent heights out of three lanes, picked at
 		                // random.
-		                int wid = Common.Rnd(3);
+		                int lane = Common.Rnd(3);
 		                GameObj p = MapManager.spawnWeapon(this, pos + MapManager.scrollVel + transform.forward*-1, Weapon.weaponRear);
 		                p.transform.eulerAngles = new Vector3(euler.x, euler.y + 180, euler.z);
-		                p.transform.position += Vector3.up*(-1 + wid);
+		                p.transform.position += Vector3.up*(-1 + lane);
 		                p.transform.localScale *= 0.8f + weaponLV*0.08f;
-		                wid = (wid + 1)%3;
+		                lane = (lane + 1)%3;
 
 		                p = MapManager.spawnWeapon(this, pos + MapManager.scrollVel + transform.forward*-1, Weapon.weaponRear);
 		                p.transform.eulerAngles = new Vector3(euler.x, euler.y + 180, euler.z);
-		                p.transform.position += Vector3.up*(-1 + wid);
+		                p.transform.position += Vector3.up*(-1 + lane);
 		                p.transform.localScale *= 0.8f + weaponLV*0.08f;
 		            }
 		        }
@@ -766,15 +766,15 @@ using UnityEngine;
         /// </summary>
         public void setPowLv(int lv) {
             if (lv == 2 || lv == 5) {
-                int frameSet = lv == 2 ? 0 : 1;
+                int petSlot = lv == 2 ? 0 : 1;
                 // Pets are always attached to the local player, whichever craft this method is
                 // called on.
-                GameObject pet = (GameObject)Instantiate(MapManager.GetInstance().petList[GameUI.myPetID[frameSet]], transform.position, GetMyPlayer().transform.rotation);
+                GameObject pet = (GameObject)Instantiate(MapManager.GetInstance().petList[GameUI.myPetID[petSlot]], transform.position, GetMyPlayer().transform.rotation);
                 pet.GetComponent<Weapon>().targetObj = GetMyPlayer();
                 pet.transform.parent = MapManager.rootRoom.transform;
 
-                GetMyPlayer().objPet[frameSet] = pet.GetComponent<GameObj>();
-                pet.GetComponent<Weapon>().petSlotID = frameSet;
+                GetMyPlayer().objPet[petSlot] = pet.GetComponent<GameObj>();
+                pet.GetComponent<Weapon>().petSlotID = petSlot;
             }
             if (lv == 1 && charID == 3) {
                 GameObj shield = MapManager.spawnWeapon(this, pos, Weapon.shieldTed);
@@ -1080,11 +1080,11 @@ using UnityEngine;
 
             // Every 120 frames an AI whose owner is gone is handed to the local player.
             if (isAI && (Common.FrameCount() - spawnFrame)%120 == 0) {
-                GameObj tr = null;
+                GameObj owner = null;
                 if (ownerID != null) {
-                    tr = (GameObj)MapManager.objectMap[ownerID];
+                    owner = (GameObj)MapManager.objectMap[ownerID];
                 }
-                if (!tr) {
+                if (!owner) {
                     ownerID = Common.getMyPlayerID();
                 }
             }

@@ -1037,8 +1037,8 @@ public class Weapon: GameObj {
 			// Grows 11% per frame for 13 frames while alpha falls linearly from 1 to 0 by frame
 			// 15. It is removed after frame 15.
 			if (stateFrame < 14) transform.localScale *= 1.11f;
-			float sz = 1f - stateFrame/15f;
-			GetComponentInChildren<SpriteRenderer>().color = new Color(1,1,1,sz);
+			float fade = 1f - stateFrame/15f;
+			GetComponentInChildren<SpriteRenderer>().color = new Color(1,1,1,fade);
 
 			if (stateFrame > 15) MapManager.removeObject(this);
 		}
@@ -1073,8 +1073,8 @@ public class Weapon: GameObj {
 			}
 
 			if (stateFrame < 14) transform.localScale *= 1.2f;
-			float sz = 1f - stateFrame/15f;
-			GetComponentInChildren<SpriteRenderer>().color = new Color(1,1,1,sz);
+			float fade = 1f - stateFrame/15f;
+			GetComponentInChildren<SpriteRenderer>().color = new Color(1,1,1,fade);
 			
 			if (stateFrame > 15) MapManager.removeObject(this);
 		}
@@ -1151,10 +1151,10 @@ public class Weapon: GameObj {
 					// Steering stops after frame 99. The turn rate doubles between frames 16 and
 					// 39 to snap onto the target early.
 					if (stateFrame < 100) {
-						float dir = 0.1f + GameUI.aiBulletSpeedRatio * 0.04f;
-						if (stateFrame > 15 && stateFrame < 40) dir *= 2;
+						float turnRate = 0.1f + GameUI.aiBulletSpeedRatio * 0.04f;
+						if (stateFrame > 15 && stateFrame < 40) turnRate *= 2;
 						Vector3 tdir = Vector3.Normalize(targetObj.pos - pos);
-						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, dir)); 
+						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, turnRate)); 
 					}
 				}
 			}
@@ -1206,9 +1206,9 @@ public class Weapon: GameObj {
 				// the bullet-speed ratio.
 				if (targetObj != null && stateFrame > 5) {
 					if (stateFrame < 100) {
-						float dir = 0.07f + GameUI.aiBulletSpeedRatio * 0.07f;
+						float turnRate = 0.07f + GameUI.aiBulletSpeedRatio * 0.07f;
 						Vector3 tdir = Vector3.Normalize(targetObj.pos - pos);
-						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, dir)); 
+						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, turnRate)); 
 					}
 				}
 			}
@@ -1247,9 +1247,9 @@ public class Weapon: GameObj {
 				if (targetObj != null && stateFrame > 5) {
 					if (stateFrame < 100) {
 						// The turn rate grows with the current speed.
-						float dir = 0.2f + walkSpeed * 0.1f;
+						float turnRate = 0.2f + walkSpeed * 0.1f;
 						Vector3 tdir = Vector3.Normalize(targetObj.pos - pos);
-						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, dir)); 
+						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, turnRate)); 
 					}
 				}
 			}
@@ -1287,9 +1287,9 @@ public class Weapon: GameObj {
 				if (targetObj == null) targetObj = MapManager.getClosestEnemy(this);
 				if (targetObj != null && stateFrame > 5) {
 					if (stateFrame < 100) {
-						float dir = 0.06f + GameUI.aiBulletSpeedRatio * 0.04f;
+						float turnRate = 0.06f + GameUI.aiBulletSpeedRatio * 0.04f;
 						Vector3 tdir = Vector3.Normalize(targetObj.pos - pos);
-						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, dir)); 
+						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, turnRate)); 
 					}
 				}
 			}
@@ -1687,10 +1687,10 @@ public class Weapon: GameObj {
 					if (stateFrame < 100) {
 						// The turn rate grows 0.02 per frame from 0.1 and is capped at 0.5 from
 						// frame 20.
-						float dir = 0.1f + stateFrame * 0.02f;
-						if (dir > 0.5f) dir = 0.5f;
+						float turnRate = 0.1f + stateFrame * 0.02f;
+						if (turnRate > 0.5f) turnRate = 0.5f;
 						Vector3 tdir = Vector3.Normalize(targetObj.pos - pos);
-						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, dir)); 
+						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, turnRate)); 
 					}
 				}
 			}
@@ -1752,15 +1752,15 @@ public class Weapon: GameObj {
 			if (!targetObj) return;
 			
 			// The radius grows 0.8 per frame and holds at 10 after frame 10. It shrinks 0.4 per
-			// frame after endFrame (30 + 5 per level). It is removed 20 frames after that. Both
+			// frame after shrinkFrame (30 + 5 per level). It is removed 20 frames after that. Both
 			// radius and size are then scaled by level. For example, level 1 holds at a radius of
 			// 6.8.
 			float spread = 2 + stateFrame * 0.8f;
 			float starSize = 1 + stateFrame * 0.06f;
 			
-			float endFrame = 30 + weaponLV * 5;
+			float shrinkFrame = 30 + weaponLV * 5;
 			if (stateFrame > 10) { spread = 10; starSize = 1.6f; }
-			if (stateFrame > endFrame) { spread = 10 - (stateFrame-endFrame)*0.4f; starSize = 1.6f - (stateFrame-endFrame)*0.03f; }
+			if (stateFrame > shrinkFrame) { spread = 10 - (stateFrame-shrinkFrame)*0.4f; starSize = 1.6f - (stateFrame-shrinkFrame)*0.03f; }
 			
 			spread *= 0.6f + weaponLV * 0.08f;
 			starSize *= 0.7f + weaponLV * 0.08f;
@@ -1777,7 +1777,7 @@ public class Weapon: GameObj {
 			euler.z = 0;
 			transform.eulerAngles = euler;
 			
-			if (stateFrame > endFrame + 20) MapManager.removeObject(this);
+			if (stateFrame > shrinkFrame + 20) MapManager.removeObject(this);
 		}
 		
 		// pets
@@ -1964,10 +1964,10 @@ public class Weapon: GameObj {
 				if (targetObj != null) {
 					if (stateFrame < 100) {
 						// The turn rate grows from 0.15 and is capped at 0.35.
-						float dir = 0.15f + stateFrame * 0.015f;
-						if (dir > 0.35f) dir = 0.35f;
+						float turnRate = 0.15f + stateFrame * 0.015f;
+						if (turnRate > 0.35f) turnRate = 0.35f;
 						Vector3 tdir = Vector3.Normalize(targetObj.pos - pos);
-						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, dir)); 
+						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, turnRate)); 
 					}
 				}
 			}
@@ -2012,10 +2012,10 @@ public class Weapon: GameObj {
 				if (targetObj == null) targetObj = MapManager.getClosestEnemy(this);
 				if (targetObj != null) {
 					if (stateFrame < 100) {
-						float dir = 0.18f + stateFrame * 0.02f;
-						if (dir > 0.5f) dir = 0.5f;
+						float turnRate = 0.18f + stateFrame * 0.02f;
+						if (turnRate > 0.5f) turnRate = 0.5f;
 						Vector3 tdir = Vector3.Normalize(targetObj.pos - pos);
-						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, dir)); 
+						transform.LookAt(pos + Vector3.Lerp(transform.forward, tdir, turnRate)); 
 					}
 				}
 			}
