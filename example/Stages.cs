@@ -6,18 +6,17 @@ using UnityEngine;
 // that flies in, a crate, a mine, pickups, two walls and the quest's boss past the last bound.
 // Stages differ in scroll speed (8 + the stage's place in its quest) and enemy hp.
 public static class Stages {
-	public static int STAGE_COUNT = 12;
-	public static float BOUND_SPACING = 80;
-	public static int BOUND_COUNT = 4;
-	public static int CHECKPOINT_BOUND = 2;
+	const float BOUND_SPACING = 80;
+	const int BOUND_COUNT = 4;
+	const int CHECKPOINT_BOUND = 2;
 
-	static string[] bossNames = { "bosscrushinator", "bosshalcyon", "bossgreatone" };
-	static int[] bossStates = { Enemy.BOSSCRUSHINATOR, Enemy.BOSSHALCYON, Enemy.BOSSGREATONE };
+	static readonly string[] bossNames = { "bosscrushinator", "bosshalcyon", "bossgreatone" };
+	static readonly int[] bossStates = { Enemy.BOSSCRUSHINATOR, Enemy.BOSSHALCYON, Enemy.BOSSGREATONE };
 
 	public static void Build () {
 		GameObject crateDrop = Placeholder.Prefab("itempowup");
 		PickupParts(crateDrop);
-		for (int n = 1; n <= STAGE_COUNT; n++) {
+		for (int n = 1; n <= GameUI.MAX_STAGE_ID; n++) {
 			Resources.Register("stage" + n, Stage(n, crateDrop));
 		}
 	}

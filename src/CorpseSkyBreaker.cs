@@ -28,7 +28,6 @@ public class CorpseSkyBreaker : MonoBehaviour {
 			endFrame = Common.FrameCount() + (int)(lifeSpan*60.0f);
 			list = GetComponentsInChildren<Rigidbody>();
 			for( int i = 0; i < list.Length; i++ ){
-				Vector3 rndVel = vel;
 				list[i].useGravity = false;
 				list[i].drag = 0.1f;
 				// Every piece gets the same straight drift, down 3 and forward 1, so the wreck

@@ -316,7 +316,7 @@ public partial class Enemy : GameObj
 			GameObj owner=null;
 			if(ownerID!=null)
 			{
-				owner=(GameObj)(MapManager.objectMap[ownerID]);
+				owner=(GameObj)MapManager.objectMap[ownerID];
 			}
 
 			if(!owner)

@@ -10,10 +10,6 @@ public class FX : GameObj
 
 	public bool isAttachCamera=false;
 	
-	public FX()
-	{
-	}
-	
 	/// <summary>
 	/// Sets the defaults, then overrides them by name, with values per fixed step. The default
 	/// fades from 0.5 by 0.01 per step, lasting about 49 steps and growing 1.01^49, about 1.6

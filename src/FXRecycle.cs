@@ -8,10 +8,6 @@ public class FXRecycle : GameObj
 {
 	public int duration=30;
 
-	public FXRecycle()
-	{
-	}
-
 	public void Start()
 	{
 		// Drops the "(Clone)" suffix so the name matches the animator state.

@@ -4,10 +4,6 @@ public class FaceCamera : MonoBehaviour
 {
 	public bool isRandomRot=false;
 
-	public FaceCamera()
-	{
-	}
-
 	/// <summary>
 	/// Faces the camera once. The random roll comes after LookAt, so it turns around the view axis.
 	/// </summary>

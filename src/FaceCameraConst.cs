@@ -6,10 +6,6 @@ public class FaceCameraConst : MonoBehaviour
 	public bool isStraight=false;
 	int frame=0;
 
-	public FaceCameraConst()
-	{
-	}
-
 	void Start() 
 	{
 		if(isStraight)

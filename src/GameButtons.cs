@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class GameButtons : MonoBehaviour 
 {
-	public GameButtons()
-	{
-	}
-	
 	private void Start()
 	{
 		// 4:3 screens give about 1.33 and 16:9 about 1.78, on either side of 1.4.

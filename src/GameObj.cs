@@ -149,7 +149,6 @@ public class GameObj : MonoBehaviour {
         // position is put back before returning.
         transform.position = transform.position + Vector3.up * 0.98f;
         RaycastHit r;
-        r = new RaycastHit();
         bool b = rigidbody.SweepTest(Vector3.down, out r, 1f);
 		transform.position = savedPos;
 		return b;
@@ -161,7 +160,6 @@ public class GameObj : MonoBehaviour {
 		// the current position and still catches a wall already being touched.
 		transform.position -= dir * 0.1f;
 		RaycastHit r;
-		r = new RaycastHit();
 		bool b = rigidbody.SweepTest(dir, out r, 0.12f);
 		transform.position = savedPos;
 		return b;
@@ -187,8 +185,7 @@ public class GameObj : MonoBehaviour {
 		return true;
 	}
 	public GameObj doSpawn(int spawnType){
-		GameObject obj = null;
-        obj = Instantiate(objSpawn[spawnType], pos, transform.rotation) as GameObject; 
+		GameObject obj = Instantiate(objSpawn[spawnType], pos, transform.rotation);
         obj.transform.parent = transform.parent;
 		GameObj o = obj.GetComponent<GameObj>();
 		if (o){

@@ -171,7 +171,7 @@ public partial class GameUI : MonoBehaviour
         objUI = null;
         objBG = null;
         Time.timeScale = 1;
-        aspectRatio = (float)Screen.width / (float)Screen.height;
+        aspectRatio = (float)Screen.width / Screen.height;
         loadRecord();
         setState(ST_TITLE);
     }

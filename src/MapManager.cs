@@ -225,11 +225,6 @@ public class MapManager : MonoBehaviour
 	}
 	public void FixedUpdate()
 	{
-		Player player=Player.GetMyPlayer();
-		if(Common.FrameCount()%60==1&&player){
-			
-		}
-		
 		// Nothing scrolls until spawnMap has built the room.
 		if(!rootRoom)return;
 		doScroll ();
@@ -263,10 +258,7 @@ public class MapManager : MonoBehaviour
 			if(fx)fx.Start();
 			return recycledObj;
 		}
-		GameObject obj;
-		obj=GameObject.Instantiate(original, pos, rot) as GameObject;
-		
-		return obj;
+		return GameObject.Instantiate(original, pos, rot);
 	}
 	public static void addObjectID (string objectID, GameObj obj)
 	{
@@ -280,7 +272,7 @@ public class MapManager : MonoBehaviour
 		if (obj.rndID == 0) {
 			// Falls back to the truncated sum of the local position. For example, (3.7, -1.2, 10)
 			// sums to 12.5, which gives 12.
-			obj.rndID = Mathf.Abs (((int)(obj.transform.localPosition.x + obj.transform.localPosition.y + obj.transform.localPosition.z)));
+			obj.rndID = Mathf.Abs ((int)(obj.transform.localPosition.x + obj.transform.localPosition.y + obj.transform.localPosition.z));
 	
 		}
 	}

@@ -42,7 +42,7 @@ public class Mine : Enemy
 		string key = x + "_" + y;
 		Mine mineBefore = (Mine)mineMap [key];
 		if (mineBefore && mineBefore != mine) {
-			MapManager.removeObject ((GameObj)mineBefore);
+			MapManager.removeObject (mineBefore);
 		}
 		if (mineMap.ContainsKey (key)) {
 			mineMap.Remove (key);

@@ -511,8 +511,6 @@ public class PhotonMenu : MonoBehaviour
         {
             PhotonPlayer player = PhotonNetwork.playerList[i];
 
-            string n = "p" + player.ID;
-
             playerList.Add(player);
         }
         // Ordering by ID gives every client the same seat order.

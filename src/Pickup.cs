@@ -98,7 +98,7 @@ public class Pickup : GameObj {
         if (state == ST_CLEAR)
         {
             Common.PlayForcedSound("pickupexplosion");
-            GameObject objClear = (GameObject)Instantiate(MapManager.GetInstance().weaponList[25], transform.position, Quaternion.identity);
+            GameObject objClear = (GameObject)Instantiate(MapManager.GetInstance().weaponList[Weapon.weaponClear], transform.position, Quaternion.identity);
             objClear.transform.parent = MapManager.rootRoom.transform;
             MapManager.removeObject(this);
         }

@@ -38,7 +38,6 @@ using UnityEngine;
 
 			if(objAttach) {
 				posLocal = transform.localPosition;
-			    Rigidbody rb = objAttach.GetComponent<Rigidbody> ();
 			}
 
 	        // spawnList[1] must be the HP bar prefab. Its children txtname, txtname2, fill, flag,
@@ -51,23 +50,23 @@ using UnityEngine;
 	        // player shows only the rank, or nothing.
 	        if (GameUI.isMulti) {
                 if (rank > 0) {
-                    ((TextMesh)objHPBar.transform.Find("txtname").GetComponent<TextMesh>()).text = nickName + " #"+rank;
+                    objHPBar.transform.Find("txtname").GetComponent<TextMesh>().text = nickName + " #"+rank;
                 }
                 else {
-                    ((TextMesh)objHPBar.transform.Find("txtname").GetComponent<TextMesh>()).text = nickName;
+                    objHPBar.transform.Find("txtname").GetComponent<TextMesh>().text = nickName;
                 }
 	        }
 	        else {
                 if (rank > 0) {
-                    ((TextMesh)objHPBar.transform.Find("txtname").GetComponent<TextMesh>()).text = "rank #" + rank;
+                    objHPBar.transform.Find("txtname").GetComponent<TextMesh>().text = "rank #" + rank;
                 }
                 else {
-                    ((TextMesh)objHPBar.transform.Find("txtname").GetComponent<TextMesh>()).text = string.Empty;
+                    objHPBar.transform.Find("txtname").GetComponent<TextMesh>().text = string.Empty;
                 }
 	        }
-             ((TextMesh)objHPBar.transform.Find("txtname2").GetComponent<TextMesh>()).text = ((TextMesh)objHPBar.transform.Find("txtname").GetComponent<TextMesh>()).text;
+             objHPBar.transform.Find("txtname2").GetComponent<TextMesh>().text = objHPBar.transform.Find("txtname").GetComponent<TextMesh>().text;
 
-	        ((TextMesh)objHPBar.transform.Find("txtname").GetComponent<TextMesh>()).color = GameUI.colors[colorID];
+	        objHPBar.transform.Find("txtname").GetComponent<TextMesh>().color = GameUI.colors[colorID];
 	        objHPBar.transform.Find("fill").GetComponentInChildren<SpriteRenderer>().color = GameUI.colors[colorID];
             Sprite flagSprite = null;
             // Loads the flag sprite for country. When no sprite exists for that code, a fallback
@@ -128,8 +127,6 @@ using UnityEngine;
 			if(isOtherPlayer) {
 				return;
 			}
-
-            float prevHp = hp;
 
             Enemy obj = objWall.GetComponentInParent<Enemy>();
             float dmg = 0;
@@ -238,9 +235,6 @@ using UnityEngine;
 		}
 
 	    void doFall() {
-	        if (stateFrame == 1) {
-	            
-	        }
 	        // From frame 101, the craft pitches 5 degrees more each frame while facing the origin.
 	        // At frame 118 it snaps to 90 degrees and stands.
 	        if (stateFrame > 100) {
@@ -492,8 +486,8 @@ using UnityEngine;
 		            }
 		        }
 		        if (charID == 1) {
-		            if ((stateFrame%(300)) == 1) {
-		                GameObj p = MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponPlasma);
+		            if ((stateFrame%300) == 1) {
+		                MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponPlasma);
 		            }
 		        }
 		        if (charID == 2) {
@@ -528,23 +522,22 @@ using UnityEngine;
 		        if (charID == 3) {
 		            // Crawler bursts last 3 + 3 * weaponLV frames of every 70, a pair every 3
 		            // frames. At level 2 that is 9 frames, so 3 pairs.
-		            float burstFrame = (3.0f + weaponLV*3f);
-		            if ((stateFrame%(70.0f)) < burstFrame && (stateFrame%3) == 0) {
+		            float burstFrame = 3.0f + weaponLV*3f;
+		            if ((stateFrame%70.0f) < burstFrame && (stateFrame%3) == 0) {
 		                    GameObj p = MapManager.spawnWeapon(this, pos + MapManager.scrollVel + Vector3.up, Weapon.weaponCrawler);
 		                    // Crawler size grows by 10% per weapon level above 2; levels below 2
 		                    // shrink it.
-		                    p.transform.localScale += Vector3.one*((float) (weaponLV - 2))*0.1f;
+		                    p.transform.localScale += Vector3.one*(weaponLV - 2)*0.1f;
 		                    p.GetComponent<Weapon>().petSlotID = 0;
 		                    p.transform.LookAt(transform.forward + Vector3.up);
 
 		                    p = MapManager.spawnWeapon(this, pos + MapManager.scrollVel + Vector3.down, Weapon.weaponCrawler);
-		                    p.transform.localScale += Vector3.one*((float) (weaponLV - 2))*0.1f;
+		                    p.transform.localScale += Vector3.one*(weaponLV - 2)*0.1f;
                             p.GetComponent<Weapon>().petSlotID = 1;
 		                    p.transform.LookAt(transform.forward + Vector3.down);
 		            }
 		        }
 		        if (charID == 5 && (stateFrame%2) == 0) {
-		            float maxManagerFrame = (15.0f + weaponLV*4f);
 		            if ((stateFrame%60) < 25) {
 		                // The two rear shots take adjacent heights out of three lanes, picked at
 		                // random.
@@ -606,7 +599,7 @@ using UnityEngine;
                         GameObj obj;
                         // The twin shots spread wider with shot level: the gap is 0.3 + 0.22 *
                         // shotLv, e.g. about 0.96 at shotLv 3.
-                        float gap = 0.3f + (shotLv)*0.22f;
+                        float gap = 0.3f + shotLv*0.22f;
                         obj = MapManager.spawnWeapon(this, pos + transform.forward * 2 + transform.up * gap + MapManager.scrollVel,
                             shotLv);
                         obj.powLv = shotLv;
@@ -694,7 +687,7 @@ using UnityEngine;
                     if (charID == 7) {
                         GameObj obj = MapManager.spawnWeapon(this, pos + transform.forward*2 + MapManager.scrollVel,
                             Weapon.messengerShot0 + Mathf.CeilToInt(shotLv*0.1f));
-                        obj.powLv = (shotLv);
+                        obj.powLv = shotLv;
                     }
                 }
             }
@@ -722,41 +715,41 @@ using UnityEngine;
             if (charID == 0) {
                 Common.PlayForcedSound(name + "super");
                 blockBFrame = Common.FrameCount() + 30;
-                GameObj obj = MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponHoming);
+                MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponHoming);
             }
             if (charID == 1) {
                 Common.PlayForcedSound(name + "super");
                 blockBFrame = Common.FrameCount() + 60;
-                GameObj obj = MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponRing);
+                MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponRing);
             }
             if (charID == 2) {
                 blockBFrame = Common.FrameCount() + 50;
-                GameObj obj = MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponNapalm);
+                MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponNapalm);
             }
             if (charID == 3) {
                 Common.PlayForcedSound(name + "super");
                 blockBFrame = Common.FrameCount() + 60;
-                GameObj obj = MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponHeal);
+                MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponHeal);
             }
             if (charID == 4) {
                 Common.PlayForcedSound(name + "super");
                 blockBFrame = Common.FrameCount() + 300;
-                GameObj obj = MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponAirStrike);
+                MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponAirStrike);
             }
             if (charID == 5) {
                 Common.PlayForcedSound(name + "super");
                 blockBFrame = Common.FrameCount() + 420;
-                GameObj obj = MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponDiagonal);
+                MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.weaponDiagonal);
             }
             if (charID == 6) {
                 Common.PlayForcedSound(name + "super");
                 blockBFrame = Common.FrameCount() + 250;
-                GameObj obj = MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.jonathanShield);
+                MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.jonathanShield);
             }
             if (charID == 7) {
                 Common.PlayForcedSound(name + "super");
                 blockBFrame = Common.FrameCount() + 420;
-                GameObj obj = MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.messengerFlameSpawner);
+                MapManager.spawnWeapon(this, pos + MapManager.scrollVel, Weapon.messengerFlameSpawner);
             }
         }
 

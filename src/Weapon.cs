@@ -322,8 +322,7 @@ public class Weapon: GameObj {
 			// age limit.
 			if (attackFrame > 0 || crashFrame == Common.FrameCount()) {
 				if (objDie) {
-					GameObject fx = null;
-					fx = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject fx = Instantiate(objDie, transform.position, transform.rotation);
 					fx.transform.LookAt(MyCamera.getInstance().transform.position);
 					fx.transform.position += fx.transform.forward;
 				}
@@ -2151,7 +2150,6 @@ public class Weapon: GameObj {
 	void doShieldFX() {
 		if (!objParent || objParent.hp <= 0) { 
 			MapManager.removeObject(this); // remove if parent does not exist
-			MapManager.removeObject(this);
 			return;
 		}
 		transform.position = objParent.pos + Vector3.back + Vector3.up;

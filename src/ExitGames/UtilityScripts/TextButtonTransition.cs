@@ -30,7 +30,7 @@ namespace ExitGames.UtilityScripts
 
         public void OnPointerExit(PointerEventData eventData)
         {
-            _text.color = NormalColor; ;
+            _text.color = NormalColor;
         }
     }
 }
